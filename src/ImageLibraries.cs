@@ -107,12 +107,12 @@ namespace WpfApp1
                     int w = info.getWidth();
                     int h = info.getHeight();
                     byte[] pixels = tex.getRGBs();
-                    Bitmap bitmap = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppRgb); //创建位图
+                    Bitmap bitmap = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format24bppRgb); //创建位图
                     Rectangle rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
                     System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, bitmap.PixelFormat);
                     IntPtr intPtr = bitmapData.Scan0;
-                    // Same rule at 32bpp, where the stride is exactly width * 4, so no row padding
-                    // is expected.
+                    // The 24-bit rows of getRGBs are padded to the bitmap stride, as in
+                    // exportOneImage.
                     int copyLength = Math.Min(pixels.Length, Math.Abs(bitmapData.Stride) * bitmapData.Height);
                     System.Runtime.InteropServices.Marshal.Copy(pixels, 0, intPtr, copyLength);//拷贝像素数据到位图数据内存区域
                     bitmap.UnlockBits(bitmapData);//解锁位图

@@ -125,6 +125,41 @@ namespace WpfApp1
 
     }
 
+    /// <summary>
+    /// config.json action written by Window1; the two flags serialize as the numbers 0 and 1.
+    /// </summary>
+    public class ActionsInfo
+    {
+        public string start { get; set; }
+        public string frame { get; set; }
+        public string skip { get; set; }
+        public string output { get; set; }
+        public string dir { get; set; }
+        public NoActEnum no_act_name { get; set; }
+        public IgnoreOffsetEnum ignor_offset { get; set; }
+    }
+
+    public enum NoActEnum
+    {
+        否 = 0,
+        是 = 1
+    }
+
+    public enum IgnoreOffsetEnum
+    {
+        否 = 0,
+        是 = 1
+    }
+
+    /// <summary>
+    /// A combo box entry: Name is shown, Value is stored.
+    /// </summary>
+    public class CategoryInfo
+    {
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
     public class New
     {
         public string name { get; set; }

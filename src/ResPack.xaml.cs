@@ -110,6 +110,8 @@ namespace WpfApp1
 
         private void windows_close(object sender, CancelEventArgs e)
         {
+            // 切换工具 closes this window to hand over to Window1.
+            if (noShowMainWindow) return;
             // Environment.Exit ends the whole process when this window closes, other windows
             // included.
             Environment.Exit(0);

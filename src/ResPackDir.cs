@@ -5,6 +5,8 @@ using System.Windows;
 
 namespace WpfApp1
 {
+    public delegate void DelRushDirLs(string path, bool isSel);
+
     /// <summary>
     /// Tickable folder item; ticking reports its path through DirIsClickFunc.
     /// </summary>

@@ -40,6 +40,7 @@ namespace WpfApp1
             public string output { get; set; }
             public string dir { get; set; }
             public string no_act_name { get; set; }
+            [JsonProperty("ignor_offset")]
             public string ignore_offset { get; set; }
         }
 
@@ -706,11 +707,11 @@ namespace WpfApp1
 
         /// <summary>
         /// Searches subfolders too, counting both .png and .bmp files. With no numbered image the
-        /// result is 1, not 0.
+        /// result is 0.
         /// </summary>
         public int checkInputPathRes(string input_path)
         {
-            var rv = 0;
+            var rv = -1;
             foreach (var imgFile in Directory.GetFiles(input_path, "*.*", SearchOption.AllDirectories)
                 .Where(s => s.ToLower().EndsWith(".png") || s.ToLower().EndsWith(".bmp")))
             {

@@ -1,5 +1,3 @@
-using AnimPare;
-using AnimPare.src;
 using log4net;
 using Microsoft.Win32;
 using System;

@@ -1,0 +1,88 @@
+namespace WpfApp1.tools
+{
+    /// <summary>
+    /// A loaded image library: an index file of picture offsets and a data file of pictures.
+    /// </summary>
+    abstract class ImageLibrary
+    {
+        protected bool loaded;
+
+        protected ImageInfo[] infos = new ImageInfo[0];
+
+        public bool isLoaded()
+        {
+            return loaded;
+        }
+
+        public int getImageCount()
+        {
+            return infos.Length;
+        }
+
+        /// <summary>
+        /// Null for an empty slot or an index outside the library.
+        /// </summary>
+        public ImageInfo getImageInfo(int index)
+        {
+            return index >= 0 && index < infos.Length ? infos[index] : null;
+        }
+
+        public abstract Texture getTex(int index);
+
+        /// <summary>
+        /// Turns rows laid out bottom row first, each padded to 4 bytes, of palette indexes
+        /// (8-bit) or RGB565 words (16-bit) into a Texture.
+        /// </summary>
+        protected static Texture decode(byte[] data, int offset, ImageInfo info, byte[] palette)
+        {
+            int w = info.getWidth(), h = info.getHeight();
+            int srcStride = rowBytes(w, info.getColorBit());
+            int dstStride = (w * 3 + 3) & ~3;
+            if (offset < 0 || data.Length - offset < srcStride * h) return null;
+            var rgbs = new byte[dstStride * h];
+            for (int y = 0; y < h; y++)
+            {
+                int src = offset + (h - 1 - y) * srcStride;
+                int dst = y * dstStride;
+                for (int x = 0; x < w; x++, dst += 3)
+                {
+                    if (info.getbo16bit())
+                    {
+                        int v = data[src + x * 2] | (data[src + x * 2 + 1] << 8);
+                        int r = (v >> 11) & 0x1F, g = (v >> 5) & 0x3F, b = v & 0x1F;
+                        rgbs[dst] = (byte)((b << 3) | (b >> 2));
+                        rgbs[dst + 1] = (byte)((g << 2) | (g >> 4));
+                        rgbs[dst + 2] = (byte)((r << 3) | (r >> 2));
+                    }
+                    else if (data[src + x] != 0)
+                    {
+                        int p = data[src + x] * 4;
+                        rgbs[dst] = palette[p];
+                        rgbs[dst + 1] = palette[p + 1];
+                        rgbs[dst + 2] = palette[p + 2];
+                    }
+                }
+            }
+            return new Texture(rgbs);
+        }
+
+        /// <summary>
+        /// Bytes of one stored row: a byte (8-bit) or two (16-bit) a pixel, padded to 4.
+        /// </summary>
+        protected static int rowBytes(int width, byte colorBit)
+        {
+            return ((colorBit == 16 ? width * 2 : width) + 3) & ~3;
+        }
+
+        protected static ImageInfo readInfo(byte[] data, int at, byte colorBit)
+        {
+            var info = new ImageInfo();
+            info.setColorBit(colorBit);
+            info.setWidth(System.BitConverter.ToInt16(data, at));
+            info.setHeight(System.BitConverter.ToInt16(data, at + 2));
+            info.setOffsetX(System.BitConverter.ToInt16(data, at + 4));
+            info.setOffsetY(System.BitConverter.ToInt16(data, at + 6));
+            return info;
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+
+namespace WpfApp1.tools
+{
+    /// <summary>
+    /// Reads &lt;name&gt;.wil and its index &lt;name&gt;.wix. The .wix holds a 44-byte title, the
+    /// image count and one offset a picture (0: empty slot). The .wil holds a 44-byte title, the
+    /// image count, the colour count (256: 8-bit, 65536: 16-bit), the palette size in bytes and
+    /// the palette (B G R x a colour); a picture is width, height, x and y as int16, then its
+    /// rows.
+    /// </summary>
+    class Wil : ImageLibrary
+    {
+        private readonly byte[] data;
+
+        private readonly byte[] palette = new byte[256 * 4];
+
+        private readonly int[] offsets;
+
+        public Wil(string path)
+        {
+            try
+            {
+                var index = File.ReadAllBytes(Path.ChangeExtension(path, "wix"));
+                data = File.ReadAllBytes(Path.ChangeExtension(path, "wil"));
+                if (index.Length < 48 || data.Length < 56) return;
+                int count = BitConverter.ToInt32(index, 44);
+                int paletteSize = BitConverter.ToInt32(data, 52);
+                if (count < 0 || index.Length < 48 + 4L * count || paletteSize < 0 || data.Length < 56L + paletteSize) return;
+                Array.Copy(data, 56, palette, 0, Math.Min(paletteSize, palette.Length));
+                byte colorBit = (byte)(BitConverter.ToInt32(data, 48) == 65536 ? 16 : 8);
+                var list = new ImageInfo[count];
+                offsets = new int[count];
+                for (int i = 0; i < count; i++)
+                {
+                    int offset = BitConverter.ToInt32(index, 48 + i * 4);
+                    if (offset == 0) continue;
+                    if (offset < 0 || offset > data.Length - 8) return;
+                    var info = readInfo(data, offset, colorBit);
+                    int stride = rowBytes(info.getWidth(), colorBit);
+                    info.setLength(stride * info.getHeight());
+                    if (data.Length - offset - 8 < info.getLength()) return;
+                    list[i] = info;
+                    offsets[i] = offset + 8;
+                }
+                infos = list;
+                loaded = true;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public override Texture getTex(int index)
+        {
+            var info = getImageInfo(index);
+            return info == null ? null : decode(data, offsets[index], info, palette);
+        }
+    }
+}
