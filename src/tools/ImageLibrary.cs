@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+
 namespace WpfApp1.tools
 {
     /// <summary>
@@ -74,14 +77,29 @@ namespace WpfApp1.tools
             return ((colorBit == 16 ? width * 2 : width) + 3) & ~3;
         }
 
+        /// <summary>
+        /// The picture offsets of a .wix or .wzx index: a 44-byte title, the image count, then
+        /// one int32 offset a picture (0: empty slot). Null when the file is too short for them.
+        /// </summary>
+        protected static int[] readIndex(string path)
+        {
+            var index = File.ReadAllBytes(path);
+            if (index.Length < 48) return null;
+            int count = BitConverter.ToInt32(index, 44);
+            if (count < 0 || index.Length < 48 + 4L * count) return null;
+            var offsets = new int[count];
+            for (int i = 0; i < count; i++) offsets[i] = BitConverter.ToInt32(index, 48 + i * 4);
+            return offsets;
+        }
+
         protected static ImageInfo readInfo(byte[] data, int at, byte colorBit)
         {
             var info = new ImageInfo();
             info.setColorBit(colorBit);
-            info.setWidth(System.BitConverter.ToInt16(data, at));
-            info.setHeight(System.BitConverter.ToInt16(data, at + 2));
-            info.setOffsetX(System.BitConverter.ToInt16(data, at + 4));
-            info.setOffsetY(System.BitConverter.ToInt16(data, at + 6));
+            info.setWidth(BitConverter.ToInt16(data, at));
+            info.setHeight(BitConverter.ToInt16(data, at + 2));
+            info.setOffsetX(BitConverter.ToInt16(data, at + 4));
+            info.setOffsetY(BitConverter.ToInt16(data, at + 6));
             return info;
         }
     }

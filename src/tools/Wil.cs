@@ -22,19 +22,18 @@ namespace WpfApp1.tools
         {
             try
             {
-                var index = File.ReadAllBytes(Path.ChangeExtension(path, "wix"));
+                var index = readIndex(Path.ChangeExtension(path, "wix"));
                 data = File.ReadAllBytes(Path.ChangeExtension(path, "wil"));
-                if (index.Length < 48 || data.Length < 56) return;
-                int count = BitConverter.ToInt32(index, 44);
+                if (index == null || data.Length < 56) return;
                 int paletteSize = BitConverter.ToInt32(data, 52);
-                if (count < 0 || index.Length < 48 + 4L * count || paletteSize < 0 || data.Length < 56L + paletteSize) return;
+                if (paletteSize < 0 || data.Length < 56L + paletteSize) return;
                 Array.Copy(data, 56, palette, 0, Math.Min(paletteSize, palette.Length));
                 byte colorBit = (byte)(BitConverter.ToInt32(data, 48) == 65536 ? 16 : 8);
-                var list = new ImageInfo[count];
-                offsets = new int[count];
-                for (int i = 0; i < count; i++)
+                var list = new ImageInfo[index.Length];
+                offsets = new int[index.Length];
+                for (int i = 0; i < index.Length; i++)
                 {
-                    int offset = BitConverter.ToInt32(index, 48 + i * 4);
+                    int offset = index[i];
                     if (offset == 0) continue;
                     if (offset < 0 || offset > data.Length - 8) return;
                     var info = readInfo(data, offset, colorBit);

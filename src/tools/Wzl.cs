@@ -28,16 +28,14 @@ namespace WpfApp1.tools
         {
             try
             {
-                var index = File.ReadAllBytes(Path.ChangeExtension(path, "wzx"));
+                var index = readIndex(Path.ChangeExtension(path, "wzx"));
                 data = File.ReadAllBytes(Path.ChangeExtension(path, "wzl"));
-                if (index.Length < 48 || data.Length < 64) return;
-                int count = BitConverter.ToInt32(index, 44);
-                if (count < 0 || index.Length < 48 + 4L * count) return;
-                var list = new ImageInfo[count];
-                offsets = new int[count];
-                for (int i = 0; i < count; i++)
+                if (index == null || data.Length < 64) return;
+                var list = new ImageInfo[index.Length];
+                offsets = new int[index.Length];
+                for (int i = 0; i < index.Length; i++)
                 {
-                    int offset = BitConverter.ToInt32(index, 48 + i * 4);
+                    int offset = index[i];
                     if (offset == 0) continue;
                     if (offset < 0 || offset > data.Length - 16) return;
                     byte colorBit = (byte)(data[offset] == 5 ? 16 : 8);
