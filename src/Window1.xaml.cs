@@ -2337,7 +2337,7 @@ namespace WpfApp1
                     this.label_id.Content = "对应动作编号";
                     this._listType = "action_list";
                     this.selectIndex = this.action_list.SelectedIndex;
-                    if (this.action_list.SelectedItems[0] != null)
+                    if (this.action_list.SelectedItems.Count > 0)
                     {
                         var actioninfo = (ActionListInfo)this.action_list.SelectedItems[0];
                         this.textbox_action_name.Text = actioninfo.action_name;
@@ -2352,7 +2352,7 @@ namespace WpfApp1
                     this.label_id.Content = "对应文件编号";
                     this._listType = "fileinfo_list";
                     this.selectIndex = this.fileinfo_list.SelectedIndex;
-                    if (this.fileinfo_list.SelectedItems[0] != null)
+                    if (this.fileinfo_list.SelectedItems.Count > 0)
                     {
                         var fileinfo = (FileListInfo)this.fileinfo_list.SelectedItems[0];
                         this.textbox_action_name.Text = fileinfo.file_name;
