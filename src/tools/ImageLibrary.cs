@@ -12,6 +12,13 @@ namespace WpfApp1.tools
 
         protected ImageInfo[] infos = new ImageInfo[0];
 
+        /// <summary>
+        /// The data file, and where the rows of each picture start in it.
+        /// </summary>
+        protected byte[] data;
+
+        protected int[] offsets;
+
         public bool isLoaded()
         {
             return loaded;
@@ -90,6 +97,29 @@ namespace WpfApp1.tools
             var offsets = new int[count];
             for (int i = 0; i < count; i++) offsets[i] = BitConverter.ToInt32(index, 48 + i * 4);
             return offsets;
+        }
+
+        /// <summary>
+        /// Reads the header of each picture that the index names, skipping empty slots; its rows
+        /// follow headerSize bytes on. readHeader gives null when the rows do not fit in the data
+        /// file. The library is loaded only when every header and its rows lie in the file.
+        /// </summary>
+        protected void readPictures(int[] index, int headerSize, Func<int, ImageInfo> readHeader)
+        {
+            var list = new ImageInfo[index.Length];
+            var starts = new int[index.Length];
+            for (int i = 0; i < index.Length; i++)
+            {
+                int offset = index[i];
+                if (offset == 0) continue;
+                if (offset < 0 || offset > data.Length - headerSize) return;
+                list[i] = readHeader(offset);
+                if (list[i] == null) return;
+                starts[i] = offset + headerSize;
+            }
+            infos = list;
+            offsets = starts;
+            loaded = true;
         }
 
         protected static ImageInfo readInfo(byte[] data, int at, byte colorBit)

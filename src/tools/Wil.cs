@@ -12,11 +12,7 @@ namespace WpfApp1.tools
     /// </summary>
     class Wil : ImageLibrary
     {
-        private readonly byte[] data;
-
         private readonly byte[] palette = new byte[256 * 4];
-
-        private readonly int[] offsets;
 
         public Wil(string path)
         {
@@ -29,22 +25,12 @@ namespace WpfApp1.tools
                 if (paletteSize < 0 || data.Length < 56L + paletteSize) return;
                 Array.Copy(data, 56, palette, 0, Math.Min(paletteSize, palette.Length));
                 byte colorBit = (byte)(BitConverter.ToInt32(data, 48) == 65536 ? 16 : 8);
-                var list = new ImageInfo[index.Length];
-                offsets = new int[index.Length];
-                for (int i = 0; i < index.Length; i++)
+                readPictures(index, 8, offset =>
                 {
-                    int offset = index[i];
-                    if (offset == 0) continue;
-                    if (offset < 0 || offset > data.Length - 8) return;
                     var info = readInfo(data, offset, colorBit);
-                    int stride = rowBytes(info.getWidth(), colorBit);
-                    info.setLength(stride * info.getHeight());
-                    if (data.Length - offset - 8 < info.getLength()) return;
-                    list[i] = info;
-                    offsets[i] = offset + 8;
-                }
-                infos = list;
-                loaded = true;
+                    info.setLength(rowBytes(info.getWidth(), colorBit) * info.getHeight());
+                    return data.Length - offset - 8 < info.getLength() ? null : info;
+                });
             }
             catch (Exception)
             {

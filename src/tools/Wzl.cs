@@ -20,10 +20,6 @@ namespace WpfApp1.tools
         /// </summary>
         private static readonly byte[] Palette = BuildPalette();
 
-        private readonly byte[] data;
-
-        private readonly int[] offsets;
-
         public Wzl(string path)
         {
             try
@@ -31,25 +27,15 @@ namespace WpfApp1.tools
                 var index = readIndex(Path.ChangeExtension(path, "wzx"));
                 data = File.ReadAllBytes(Path.ChangeExtension(path, "wzl"));
                 if (index == null || data.Length < 64) return;
-                var list = new ImageInfo[index.Length];
-                offsets = new int[index.Length];
-                for (int i = 0; i < index.Length; i++)
+                readPictures(index, 16, offset =>
                 {
-                    int offset = index[i];
-                    if (offset == 0) continue;
-                    if (offset < 0 || offset > data.Length - 16) return;
                     byte colorBit = (byte)(data[offset] == 5 ? 16 : 8);
                     var info = readInfo(data, offset + 4, colorBit);
                     info.setLength(BitConverter.ToInt32(data, offset + 12));
                     info.wzlCompressed = info.getLength() != 0;
-                    int stride = rowBytes(info.getWidth(), colorBit);
-                    long size = info.wzlCompressed ? info.getLength() : (long)stride * info.getHeight();
-                    if (size < 0 || data.Length - offset - 16 < size) return;
-                    list[i] = info;
-                    offsets[i] = offset + 16;
-                }
-                infos = list;
-                loaded = true;
+                    long size = info.wzlCompressed ? info.getLength() : (long)rowBytes(info.getWidth(), colorBit) * info.getHeight();
+                    return size < 0 || data.Length - offset - 16 < size ? null : info;
+                });
             }
             catch (Exception)
             {
