@@ -2368,7 +2368,7 @@ namespace WpfApp1
         /// </summary>
         private void action_change(object sender, RoutedEventArgs e)
         {
-            if (this._listType == "action_list")
+            if (this._listType == "action_list" && this.selectIndex >= 0)
             {
                 var cur_item = this.action_list.Items[this.selectIndex] as ActionListInfo;
                 if (cur_item != null)
@@ -2378,7 +2378,7 @@ namespace WpfApp1
                 }
             }
 
-            if (this._listType == "fileinfo_list")
+            if (this._listType == "fileinfo_list" && this.selectIndex >= 0)
             {
                 var cur_item = this.fileinfo_list.Items[this.selectIndex] as FileListInfo;
                 if (cur_item != null)
