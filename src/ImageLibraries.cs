@@ -137,7 +137,6 @@ namespace WpfApp1
             using (FileStream fs = File.Open(iPath, FileMode.Open))
             {
                 var image = System.Drawing.Image.FromStream(fs);
-                fs.Close();
                 Bitmap bitmap = new Bitmap(image);
                 if (bitmap != null)
                 {
@@ -150,6 +149,7 @@ namespace WpfApp1
                 }
                 image.Dispose();
                 image = null;
+                fs.Close();
 
             }
         }
@@ -173,15 +173,15 @@ namespace WpfApp1
             string iPath = intPath;
             string oPath = outPath;
             string ext = Path.GetExtension(oPath);
-            // The comparison is case-sensitive, so ".PNG" is also rewritten to ".png".
+            // The comparison is case-sensitive, so ".PNG" is also rewritten to ".png". Only the
+            // file's own extension changes, and a name without one gains ".png".
             if (ext != ".png")
             {
-                oPath = oPath.Replace(ext, ".png");
+                oPath = Path.ChangeExtension(oPath, ".png");
             }
             using (FileStream fs = File.Open(iPath, FileMode.Open))
             {
                 var image = System.Drawing.Image.FromStream(fs);
-                fs.Close();
                 Bitmap bitmap = new Bitmap(image);
                 bitmap = GeneralConvert(bitmap, Color.Black);
                 if (bitmap != null)
@@ -195,6 +195,7 @@ namespace WpfApp1
                 }
                 image.Dispose();
                 image = null;
+                fs.Close();
             }
         }
 
@@ -203,7 +204,6 @@ namespace WpfApp1
             using (FileStream fs = File.Open(imageName, FileMode.Open))
             {
                 var image = System.Drawing.Image.FromStream(fs);
-                fs.Close();
                 Bitmap bitmap = new Bitmap(image);
                 bitmap = GeneralConvert2(bitmap,blackExtent);
                 if (bitmap != null)
@@ -217,6 +217,7 @@ namespace WpfApp1
                 }
                 image.Dispose();
                 image = null;
+                fs.Close();
             }
         }
 
@@ -241,7 +242,7 @@ namespace WpfApp1
         public static void exportOneImage(String dir, String ilName, ImageLibrary il, int i, bool? isImageMis, bool? isDelEmpty)
         {
             if (il == null) return;
-            if (i < 0 || i > il.getImageCount()) return;
+            if (i < 0 || i >= il.getImageCount()) return;
             String dirPath = dir + "\\" + ilName;
             if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
             String pathName = dirPath + "\\Placements";
@@ -265,7 +266,10 @@ namespace WpfApp1
                     using (FileStream fs = File.Open(tmpPath, FileMode.Open))
                     {
                         var image = System.Drawing.Image.FromStream(fs);
-                        Bitmap bitmapNew = new Bitmap(image.Clone() as Image);
+                        var imageClone = image.Clone() as Image;
+                        Bitmap bitmapNew = new Bitmap(imageClone);
+                        imageClone.Dispose();
+                        image.Dispose();
 
                         bitmapNew = GeneralConvert(bitmapNew, Color.Black);
                         bitmapNew.Save(dirPath + "\\" + imgName + ".png");
@@ -311,7 +315,10 @@ namespace WpfApp1
                     using (FileStream fs = File.Open(bPath, FileMode.Open))
                     {
                         var image = System.Drawing.Image.FromStream(fs);
-                        Bitmap bitmapNew = new Bitmap(image.Clone() as Image);
+                        var imageClone = image.Clone() as Image;
+                        Bitmap bitmapNew = new Bitmap(imageClone);
+                        imageClone.Dispose();
+                        image.Dispose();
 
                         bitmapNew = GeneralConvert(bitmapNew, Color.Black);
                     if (isImageMis == true)
@@ -319,6 +326,7 @@ namespace WpfApp1
                         var bitmapNew2 = MagicConvert(bitmapNew, 2);
                         bitmapNew2.Save(dirPath + "\\" + imgName + ".png");
                         bitmapNew2.Dispose();
+                        bitmapNew.Dispose();
                     }
                     else
                     {
@@ -506,7 +514,8 @@ namespace WpfApp1
 
             System.Runtime.InteropServices.Marshal.Copy(data.Scan0, bytes, 0, bytes.Length);//复制至创建的空间byte[] 
 
-            // These stay at their start values unless some pixel has a nonzero alpha.
+            // These stay at their start values unless some pixel has a nonzero alpha; with no such
+            // pixel the result is an empty rect at 0,0.
             int l = int.MaxValue;
             int r = 0;
             int t = int.MaxValue;
@@ -537,6 +546,7 @@ namespace WpfApp1
                 }
             }
             mybm.UnlockBits(data);
+            if (l == int.MaxValue) l = t = 0;
 
             // Width and height are the distance between the outermost visible pixels, so a single
             // visible pixel gives a 0 by 0 rect at its position.

@@ -16,6 +16,8 @@ namespace WpfApp1
             Path_list = new List<string>();
             newToOldDic = new Dictionary<string, string>();
             string output_path = output_path1;
+            // Cleared so that a folder without an ini never reuses an earlier run's file.
+            configName = null;
             try
             {
 
@@ -24,13 +26,11 @@ namespace WpfApp1
                 foreach (string i in file)
                 {
                     string isip = i.Substring(i.LastIndexOf(".") + 1);
-                    // This is a substring test against ".ini", so any extension contained in it
-                    // passes. When several files match, the last one listed wins.
-                    if (".ini".IndexOf(isip) > -1)
+                    // Only the extension "ini" matches. When several files match, the last one
+                    // listed wins.
+                    if (isip == "ini")
                     {
                         FileInfo fileInfo = new FileInfo(i);
-                        // configName is static and keeps an earlier run's value if this folder has
-                        // no match.
                         configName = fileInfo.FullName;
     
                     }
@@ -40,7 +40,7 @@ namespace WpfApp1
             catch (Exception ex)
             {
 
-                // Errors are only logged, and the run goes on with whatever configName holds.
+                // Errors are only logged, and the run goes on with no config.
                 Console.WriteLine("line45 === " + ex.Message);
             }
 
@@ -77,11 +77,11 @@ namespace WpfApp1
                     {
                         // The result is the png's top-left region reaching the furthest frame
                         // edge. For example, frames ending at 300×200 keep only 300×200.
-                        System.Drawing.Bitmap newBmp = new System.Drawing.Bitmap(tempWidth, tempHeight);
-                        System.Drawing.Graphics gp = System.Drawing.Graphics.FromImage(newBmp);
+                        using System.Drawing.Bitmap newBmp = new System.Drawing.Bitmap(tempWidth, tempHeight);
+                        using System.Drawing.Graphics gp = System.Drawing.Graphics.FromImage(newBmp);
                         // FromFile keeps the source file locked until disposal, so it must be
                         // disposed before Save writes to the same path.
-                        System.Drawing.Image tempImg = System.Drawing.Image.FromFile(tempPng);
+                        using System.Drawing.Image tempImg = System.Drawing.Image.FromFile(tempPng);
                         gp.DrawImage(tempImg, new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight),
                             new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight), System.Drawing.GraphicsUnit.Pixel);
                         tempImg.Dispose();

@@ -1064,6 +1064,9 @@ namespace WpfApp1
                 outIndex = 0;
                 outSameList = datas;
                 if (outSameList.Count == 0) return;
+                // The first entry runs with the table on screen, so its folder counts as the last
+                // one packed.
+                oldPackPath = outSameList[0].path;
             }
             //以下是统计SFX图片数量;
             isSfxCount = CheckSfxCount();
@@ -1273,8 +1276,9 @@ namespace WpfApp1
                     }
                 };
                 p.Start();
-                // Standard output is read to the end before WaitForExit. Waiting first could hang
-                // once the child fills the redirected pipe.
+                // Standard error is drained in the background and standard output is read to the
+                // end before WaitForExit. Waiting first could hang once the child fills either pipe.
+                p.BeginErrorReadLine();
                 var output = p.StandardOutput.ReadToEnd();
                 Console.WriteLine("strOuput:" + output);
                 p.WaitForExit();
@@ -1286,7 +1290,7 @@ namespace WpfApp1
                 {
                     needOutAltas = true;
                 }
-                file_num++;
+                Interlocked.Increment(ref file_num);
                 bgWorker.ReportProgress(file_num);
             });
             exShowStr = "打包完成, 优化中......";
@@ -1303,6 +1307,13 @@ namespace WpfApp1
          */
         private void RunWorkerCompleted_Handler(object sender, RunWorkerCompletedEventArgs args)
         {
+            // A failed or cancelled run stops here, before the next entry and the success steps.
+            if (args.Error != null || args.Cancelled)
+            {
+                SetProcedureState(false);
+                if (args.Error != null) MessageBox.Show("打包失败！" + args.Error.Message, "提示");
+                return;
+            }
             if (!isCbSameConfig)
             {
                 outIndex++;
@@ -1367,9 +1378,9 @@ namespace WpfApp1
                 ImageLibraries.WipeBlackImage2(cPath, outPath, 0);
                 return;
             }
-            // endName is set per folder in btn_createJson. Bmp sources are re-encoded because the
-            // output name always ends in .png.
-            if (endName == ".bmp")
+            // Bmp sources are re-encoded because the output name always ends in .png. The source's
+            // own extension decides, since a shared config can span folders of both kinds.
+            if (System.IO.Path.GetExtension(cPath).ToLower() == ".bmp")
             {
                 using (var image = new Bitmap(cPath, false))
                 {
@@ -2062,8 +2073,7 @@ namespace WpfApp1
             //判断特定文件夹内是否有BMP图片
             var isHave = Directory.GetFiles(nowPath, "*.*", SearchOption.TopDirectoryOnly)
                 .Where(s => s.ToLower().EndsWith(".bmp"));
-            // Any bmp in the folder switches the whole folder to bmp, both for the blank check and
-            // for re-encoding in MovePngFile.
+            // Any bmp in the folder switches the whole folder to bmp for the blank check.
             endName = (isHave.Count() > 0) ? ".bmp" : ".png";
             int startIndex = 0;
             var idL = idList.ItemsSource as ObservableCollection<IdPackDir>;
@@ -2098,7 +2108,7 @@ namespace WpfApp1
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2127,7 +2137,7 @@ namespace WpfApp1
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2152,7 +2162,7 @@ namespace WpfApp1
                         for (var i = 0; i < 10; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2189,7 +2199,7 @@ namespace WpfApp1
                         for (var i = 0; i < 8; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2216,7 +2226,7 @@ namespace WpfApp1
                         for (var i = 0; i < 8; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2251,7 +2261,7 @@ namespace WpfApp1
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(fileName)) a2++;
+                            if (check_png_name(nowPath, fileName)) a2++;
                             else a1++;
                         }
                         showInfo.frame = a1.ToString();
@@ -2431,7 +2441,7 @@ namespace WpfApp1
                 // JsonSaveData uses lower-case names, while SaveConfig writes SplitActInfo's own
                 // names such as Start and Frame. Json.NET matches property names
                 // case-insensitively, so both read back.
-                StreamReader sr = File.OpenText(jsonFile);
+                using StreamReader sr = File.OpenText(jsonFile);
                 //Json转实体
                 JsonSaveData jsonSaveData = JsonConvert.DeserializeObject<JsonSaveData>(sr.ReadToEnd());
                 //赋值实体属性
@@ -2474,7 +2484,7 @@ namespace WpfApp1
         /// Returns true, meaning "count as skipped", when the file is missing, cannot be read or is
         /// judged blank. The result feeds the skip count in btn_createJson.
         /// </summary>
-        private bool check_png_name(string filename)
+        private bool check_png_name(string nowPath, string filename)
         {
             try
             {
@@ -2482,7 +2492,7 @@ namespace WpfApp1
                 if (!File.Exists(path)) return true;
                 using (FileStream fs = new FileStream(path, FileMode.Open))
                 {
-                    Image img = Image.FromStream(fs);
+                    using Image img = Image.FromStream(fs);
                     countPixel = new int[256];
                     return check_no_image(img);
                 }
@@ -2494,17 +2504,17 @@ namespace WpfApp1
         }
 
         /// <summary>
-        /// Counts how often each byte value occurs in the first width*height*3 bytes of the locked
+        /// Counts how often each byte value occurs in the width*height*4 bytes of the locked 32bpp
         /// bits. The frame counts as blank when almost every byte equals the most frequent value.
         /// countPixel must already hold 256 entries; check_png_name allocates it.
         /// </summary>
         private bool check_no_image(Image img)
         {
-            Bitmap bmp = new Bitmap(img);
+            using Bitmap bmp = new Bitmap(img);
             Rectangle rect = new Rectangle(0, 0, bmp.Width, bmp.Height);
             System.Drawing.Imaging.BitmapData bmpData = bmp.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadWrite, bmp.PixelFormat);
             IntPtr ptr = bmpData.Scan0;
-            int bytes = bmp.Width * bmp.Height * 3;
+            int bytes = bmp.Width * bmp.Height * 4;
             byte[] grayValues = new byte[bytes];
             System.Runtime.InteropServices.Marshal.Copy(ptr, grayValues, 0, bytes);
             byte temp = 0;
@@ -2521,17 +2531,18 @@ namespace WpfApp1
                 }
             }
             bmp.UnlockBits(bmpData);
-            // Example: a 100×100 image gives 30000 bytes and counts as blank if fewer than 100 of
+            // Example: a 100×100 image gives 40000 bytes and counts as blank if fewer than 100 of
             // them differ from the dominant value.
             if ((bytes - _maxPixel) < 100) return true;
             //检查图片里面是不是只有四个角有点, 中间却没有任何元素
-            if (GeneralConvert(img) == null)
+            using var converted = GeneralConvert(img);
+            if (converted == null)
             {
                 // Reached when every pixel is pure black RGB, whatever the counts above were.
                 return true;
             }
             // This last test scales with size. For 200×200 the frame is blank when fewer than 400
-            // of the 120000 bytes differ from the dominant value; the first test used a fixed 100.
+            // of the 160000 bytes differ from the dominant value; the first test used a fixed 100.
             return (bytes - _maxPixel) < ((bmp.Width * bmp.Height) / 100);
         }
 
@@ -2546,13 +2557,15 @@ namespace WpfApp1
             // pixel is black. Alpha is ignored, so fully transparent pixels with black colour
             // count as black. Bits are locked as 32bppArgb, so bytes come in B,G,R,A order. An
             // image of one row or less always returns null.
-            var bitmap = new Bitmap((Image)img.Clone());
+            using var imgClone = (Image)img.Clone();
+            var bitmap = new Bitmap(imgClone);
             Color clearColor = Color.Black;
 
             BitmapData bitmapData = bitmap.LockBits(new Rectangle(new System.Drawing.Point(0, 0), bitmap.Size),ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
             var bts = new byte[bitmap.Width * bitmap.Height * 4];
             System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, bts, 0, bts.Length);
+            bitmap.UnlockBits(bitmapData);
             int mBytesOneRow = bitmap.Size.Width * 4;
             if (bts.Length > mBytesOneRow)
             {
@@ -2571,6 +2584,7 @@ namespace WpfApp1
                     }
                 }
             }
+            bitmap.Dispose();
             return null;
         }
 

@@ -1548,8 +1548,10 @@ namespace WpfApp1
                                                }
                                            };
                                            pro.Start();
-                                           // Stdout is read to the end before WaitForExit. Waiting
-                                           // first could block once the child fills the pipe.
+                                           // Stderr is drained in the background and stdout is read
+                                           // to the end before WaitForExit. Waiting first could
+                                           // block once the child fills either pipe.
+                                           pro.BeginErrorReadLine();
                                            var strOuput = pro.StandardOutput.ReadToEnd();
                                            Console.WriteLine("strOuput:" + strOuput);
                                            pro.WaitForExit();
@@ -1566,13 +1568,18 @@ namespace WpfApp1
                                                }, StringSplitOptions.RemoveEmptyEntries);
 
                                                int.TryParse(errM[1], out var num);
-                                               if (num > this.tjCount)
+                                               // Folders are packed in parallel, so the shared
+                                               // count and list change under one lock.
+                                               lock (this._isError)
                                                {
-                                                   this.tjCount = num;
-                                               }
+                                                   if (num > this.tjCount)
+                                                   {
+                                                       this.tjCount = num;
+                                                   }
 
-                                               this.tjCount = this.ManageNum(this.tjCount);
-                                               this._isError.Add(fileName);
+                                                   this.tjCount = this.ManageNum(this.tjCount);
+                                                   this._isError.Add(fileName);
+                                               }
                                            }
                                            else if (strOuput.Contains("reading image file error"))
                                            {
@@ -1587,7 +1594,7 @@ namespace WpfApp1
                                                }
                                            }
 
-                                           file_num++;
+                                           System.Threading.Interlocked.Increment(ref file_num);
                                            worker.ReportProgress(file_num);
                                        }
                                    });
@@ -1644,7 +1651,7 @@ namespace WpfApp1
                                        pro.Start();
                                        pro.WaitForExit();
                                        pro.Close();
-                                       file_num++;
+                                       System.Threading.Interlocked.Increment(ref file_num);
                                        worker.ReportProgress(file_num);
                                    }
                                });
@@ -1673,6 +1680,18 @@ namespace WpfApp1
             }
 
             this.LabelProgress.Visibility = Visibility.Hidden;
+            // A failed or cancelled run skips the post-processing and the completion message.
+            if (args.Error != null)
+            {
+                System.Windows.MessageBox.Show("执行失败:" + args.Error.Message);
+                return;
+            }
+
+            if (args.Cancelled)
+            {
+                return;
+            }
+
             // ChangePlist must run before ChangeMonsterPlist. The cloned frame dicts then copy
             // offsets that have already been rewritten.
             this.ChangePlist(this.gridBox2.Text);
@@ -1708,7 +1727,7 @@ namespace WpfApp1
                     }
 
                     var processList = Process.GetProcesses();
-                    for (var i = 1; i <= processList.Length - 1; i++)
+                    for (var i = 0; i <= processList.Length - 1; i++)
                     {
                         if (processList[i].ProcessName == "TexturePacker" || processList[i].ProcessName == "cmd" || processList[i].ProcessName == "CallPython")
                         {
@@ -1730,7 +1749,7 @@ namespace WpfApp1
                 {
                     CheckOutPutDir();
                     var proList = Process.GetProcesses();
-                    for (var i = 1; i <= proList.Length - 1; i++)
+                    for (var i = 0; i <= proList.Length - 1; i++)
                     {
                         if (proList[i].ProcessName == "TexturePacker" || proList[i].ProcessName == "cmd" || proList[i].ProcessName == "CallPython")
                         {
@@ -1748,7 +1767,7 @@ namespace WpfApp1
                 this.CheckOutPutDir();
                 this.Cleanup();
                 var proList = Process.GetProcesses();
-                for (var i = 1; i <= proList.Length - 1; i++)
+                for (var i = 0; i <= proList.Length - 1; i++)
                 {
                     if (proList[i].ProcessName == "TexturePacker" || proList[i].ProcessName == "cmd" || proList[i].ProcessName == "CallPython")
                     {
@@ -2259,7 +2278,7 @@ namespace WpfApp1
             }
 
             var processList = Process.GetProcesses();
-            for (var i = 1; i <= processList.Length - 1; i++)
+            for (var i = 0; i <= processList.Length - 1; i++)
             {
                 if (processList[i].ProcessName == "TexturePacker" || processList[i].ProcessName == "cmd" || processList[i].ProcessName == "Packer")
                 {
@@ -2304,10 +2323,12 @@ namespace WpfApp1
 
         private string GetactionValuesByName(string output_name)
         {
-            var actionValue = default(string);
+            var actionValue = output_name;
             this.actionsNameList.Find(user =>
             {
-                actionValue = user.Value;
+                // Only a matching entry sets the value, so an unknown or empty name is kept as it
+                // is rather than becoming the last entry's value.
+                actionValue = user.Name.Equals(output_name) ? user.Value : actionValue;
                 return user.Name.Equals(output_name);
             });
             return actionValue;
@@ -2315,10 +2336,10 @@ namespace WpfApp1
 
         private string GetactionNameByValues(string output_value)
         {
-            var actionValue = default(string);
+            var actionValue = output_value;
             this.actionsNameList.Find(user =>
             {
-                actionValue = user.Name;
+                actionValue = user.Value.Equals(output_value) ? user.Name : actionValue;
                 return user.Value.Equals(output_value);
             });
             return actionValue;
@@ -2512,7 +2533,7 @@ namespace WpfApp1
                 {
                     {
                         var filename = System.IO.Path.GetFileName(item);
-                        if (filename != this._outPutDir && filename != this.__workspace__)
+                        if (!filename.Contains(this._outPutDir) && filename != this.__workspace__)
                         {
                             this.filelist.Add(new FileListInfo(filename, ""));
                         }
@@ -2597,7 +2618,7 @@ namespace WpfApp1
 
                 using (var fs = new FileStream(sourceImagePath, FileMode.Open))
                 {
-                    Image sourceImge = Image.FromStream(fs);
+                    using Image sourceImge = Image.FromStream(fs);
                     this.countPixel = new int[256];
                     return this.check_no_image(sourceImge);
                 }
@@ -2612,11 +2633,11 @@ namespace WpfApp1
         //检查无像素图片
         private bool check_no_image(Image img)
         {
-            Bitmap bitmap = new Bitmap(img);
+            using Bitmap bitmap = new Bitmap(img);
             Rectangle rectangle = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
             BitmapData bitmapData = bitmap.LockBits(rectangle, ImageLockMode.ReadWrite, bitmap.PixelFormat);
             IntPtr ptr = bitmapData.Scan0;
-            var len = bitmap.Width * bitmap.Height * 3;
+            var len = bitmap.Width * bitmap.Height * 4;
             var array = new byte[len];
             Marshal.Copy(ptr, array, 0, len);
             byte b = 0;
@@ -2639,7 +2660,8 @@ namespace WpfApp1
                 return true;
             }
 
-            if (Window1.GeneralConvert(img) == null)
+            using var converted = Window1.GeneralConvert(img);
+            if (converted == null)
             {
                 return true;
             }
@@ -2650,13 +2672,15 @@ namespace WpfApp1
         //解决上下透明的图片问题
         public static unsafe Bitmap GeneralConvert(Image img)
         {
-            Bitmap colorBmp = new Bitmap((Image)img.Clone());
+            using var imgClone = (Image)img.Clone();
+            Bitmap colorBmp = new Bitmap(imgClone);
             //做唯一性检查的颜色
             Color checkColor = Color.Black;
             BitmapData colorBmpData = colorBmp.LockBits(new Rectangle(new System.Drawing.Point(0, 0), colorBmp.Size), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             //获取图像参数
             var byteArr = new byte[colorBmp.Width * colorBmp.Height * 4];
             Marshal.Copy(colorBmpData.Scan0, byteArr, 0, byteArr.Length);
+            colorBmp.UnlockBits(colorBmpData);
             // The 32bppArgb lock gives 4 bytes per pixel, stored in B, G, R, A order.
             int stride = colorBmp.Size.Width * 4;
             if (byteArr.Length > stride)
@@ -2677,6 +2701,7 @@ namespace WpfApp1
                 }
             }
 
+            colorBmp.Dispose();
             return null;
         }
 

@@ -101,6 +101,7 @@ namespace WpfApp1
             noTxtStr = string.Empty;
             // Reset on every run so a second run on the same instance does not carry over entries.
             NoTxtList = new List<string>();
+            result = null;
             endName = _endName;
             newOffsetTxtDic = new Dictionary<string, List<int>>();
             Util.CreateDir(output_path);
@@ -161,7 +162,8 @@ namespace WpfApp1
             {
                 noTxtStr = NoTxtList.Aggregate("", (current, txtStr) => current + txtStr + "\n");
             }
-            result = "执行成功";
+            // A frame that safe_copyfile could not find has already set the failure.
+            if (result == null) result = "执行成功";
             return result;
         }
 
@@ -435,6 +437,7 @@ namespace WpfApp1
         {
             if (!File.Exists(offset_file_path))
             {
+                NoTxtList.Add(offset_file_path);
                 return;
             }
             // Only CRLF breaks lines. A file using bare LF comes out as a single entry and is
@@ -609,13 +612,15 @@ namespace WpfApp1
                 }
                 else
                 {
-                    return animData.image_format;
+                    return "{0:D6}";
                 }
 
             }
             else
             {
-                return animData.image_format;
+                // A missing or empty image_format keeps the six-digit names that btn_save_json
+                // writes.
+                return "{0:D6}";
             }
         }
 

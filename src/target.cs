@@ -80,11 +80,12 @@ namespace WpfApp1
 
         private void SaveConfigs(string output_path, List<string> outConfigList)
         {
-            // With no lines no file is written, and an older split list stays in place.
+            // With no lines no file is written, and an older split list is removed.
             var lstConfig = outConfigList.Distinct();
 
             if(lstConfig.Count()==0)
             {
+                File.Delete(Path.Combine(output_path, "ModelAtlasSplitConfigs.txt"));
                 return;
             }
 
@@ -206,7 +207,7 @@ namespace WpfApp1
 
         /// <summary>
         /// Codes written as the first field of split lines. Categories not listed, such as "aaa",
-        /// make GetTypeNum throw, which the catch in transfer reports.
+        /// have no code, so transfer writes no split line for them.
         /// </summary>
         public Dictionary<string, int> TypeDirectory = new Dictionary<string, int>() {
               { "player", 1},//1
@@ -282,14 +283,14 @@ namespace WpfApp1
                 {
                     string keysex = "男";
                     //设置默认值
-                    default_sex = int.Parse(metadata.IniReadValue("sex", keysex, ""));
+                    int.TryParse(metadata.IniReadValue("sex", keysex, ""), out default_sex);
                 }
                 // A segment holding both markers ends with the 女 value.
                 if (self_node[0].Contains("女"))
                 {
                     string keysex = "女";
                     //设置默认值
-                    default_sex = int.Parse(metadata.IniReadValue("sex", keysex, ""));
+                    int.TryParse(metadata.IniReadValue("sex", keysex, ""), out default_sex);
                 }
             }
 
@@ -338,10 +339,10 @@ namespace WpfApp1
                     //生成文件夹名
                     string folder_name = generate_folder_name(i);
 
-                    // Split config lines are written only when an id is known and more than one
-                    // part is requested. An example line is "4,12,0,2,3" for type, id, sex,
-                    // direction or action, and parts.
-                    if (self_id != -1 && dif_count > 1)
+                    // Split config lines are written only when an id is known, the category has a
+                    // code and more than one part is requested. An example line is "4,12,0,2,3"
+                    // for type, id, sex, direction or action, and parts.
+                    if (self_id != -1 && dif_count > 1 && TypeDirectory.ContainsKey(category))
                     {
                         int mytype = GetTypeNum(category);
                         // Inside this branch dif_count is above 1, so the part count is always
@@ -350,8 +351,8 @@ namespace WpfApp1
                         if (category == "sfx")//特效，dir有几个就有几个
                         {
                             // This loop runs again for every direction. SaveConfigs' Distinct
-                            // leaves one line per direction.
-                            for (int ii = 0; ii < file_list.Keys.Count; ii++)
+                            // leaves one line per direction, numbered as its folder.
+                            foreach (int ii in file_list.Keys)
                             {
                                 outConfigList.Add(string.Format("{0},{1},{2},{3}{4}",mytype,self_id, default_sex,ii, diffstr));
                             }
@@ -407,7 +408,9 @@ namespace WpfApp1
 
                        
                         //纯数字命名的图片
-                        double type1Count = fileDic.Keys.Count * file_list.Keys.Count;
+                        // fileCount runs over every direction, so the parts share the folder's
+                        // total file count.
+                        double type1Count = file_list.Values.Sum(d => d.Count);
                         double type2Count = file_list.Keys.Count;
 
                         double douCount = dif_count;
@@ -445,7 +448,7 @@ namespace WpfApp1
                                         // count. In those cases the plain floor index is used.
                                         if (((fileCount + 1) % qLength != 0) && fileDic.Keys.Count != fileCount + 1)
                                         {
-                                            Image sImage = Image.FromFile(fileDic[frame]);
+                                            using Image sImage = Image.FromFile(fileDic[frame]);
                                             if (curQPng == difIndex)
                                             {
 

@@ -57,6 +57,10 @@ namespace WpfApp1.Tests
                 bitmap.SetPixel(7, 5, Color.Red);
                 Assert.Equal(new System.Windows.Rect(2, 3, 5, 2), ImageLibraries.GetRectInfo(bitmap));
             }
+            using (var transparent = new Bitmap(10, 10))
+            {
+                Assert.Equal(new System.Windows.Rect(0, 0, 0, 0), ImageLibraries.GetRectInfo(transparent));
+            }
         }
 
         // Library files written as the readers expect them (little-endian).

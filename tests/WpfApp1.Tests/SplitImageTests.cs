@@ -129,6 +129,45 @@ namespace WpfApp1.Tests
                 Assert.Equal(0, TestFiles.PixelOf(Path.Combine(outDir, "0", "stand", "stand_0_0000.png"), 0, 0).A);
                 Assert.Equal(255, TestFiles.PixelOf(Path.Combine(outDir, "0", "stand", "stand_0_0001.png"), 0, 0).A);
             }
+
+            // Bmp frames come out as png, and only the file's own extension is changed.
+            using (var files = new TestFiles())
+            {
+                var input = MakeFrames(files, ".bmp", 0, 0);
+                new splitImage().RunSplit(input, files.Dir("out.bmp"), out var outDir, out _, true, ".bmp");
+
+                Assert.Equal(0, TestFiles.PixelOf(Path.Combine(outDir, "0", "stand", "stand_0_0000.png"), 0, 0).A);
+            }
+        }
+
+        [Fact]
+        public void RunSplit_WithoutImageFormat_ReadsSixDigitFrames()
+        {
+            using (var files = new TestFiles())
+            {
+                var input = MakeFrames(files, ".png", 0, 0);
+                var config = JObject.Parse(File.ReadAllText(Path.Combine(input, "config.json")));
+                config.Remove("image_format");
+                File.WriteAllText(Path.Combine(input, "config.json"), config.ToString());
+                new splitImage().RunSplit(input, files.Dir("out"), out var outDir, out _, false, ".png");
+
+                Assert.Equal(120, TestFiles.PixelOf(Path.Combine(outDir, "1", "stand", "stand_1_0001.png"), 0, 0).R);
+            }
+        }
+
+        [Fact]
+        public void RunSplit_ReportsMissingFramesAndOffsetFiles()
+        {
+            using (var files = new TestFiles())
+            {
+                var input = MakeFrames(files, ".png", 0, 0);
+                File.Delete(Path.Combine(input, "000012.png"));
+                File.Delete(Path.Combine(input, "Placements", "000001.txt"));
+                var result = new splitImage().RunSplit(input, files.Dir("out"), out _, out var noTxt, false, ".png");
+
+                Assert.Equal("执行失败，导入目录错误", result);
+                Assert.Contains("000001.txt", noTxt);
+            }
         }
 
         [Fact]
