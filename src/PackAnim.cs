@@ -11,11 +11,10 @@ namespace WpfApp1
         Dictionary<string, string> newToOldDic;
         public static string offset_dir_name = "Placements";
 
-        public Dictionary<string,string> RunPackAnim(string input_path, string output_path1, int dif_count,out List<string> Path_list)
+        public Dictionary<string,string> RunPackAnim(string input_path, string output_path, int dif_count,out List<string> Path_list)
         {
             Path_list = new List<string>();
             newToOldDic = new Dictionary<string, string>();
-            string output_path = output_path1;
             // Cleared so that a folder without an ini never reuses an earlier run's file.
             configName = null;
             try
@@ -25,10 +24,10 @@ namespace WpfApp1
                 string[] file = Directory.GetFiles(input_path);
                 foreach (string i in file)
                 {
-                    string isip = i.Substring(i.LastIndexOf(".") + 1);
+                    string extension = i.Substring(i.LastIndexOf(".") + 1);
                     // Only the extension "ini" matches. When several files match, the last one
                     // listed wins.
-                    if (isip == "ini")
+                    if (extension == "ini")
                     {
                         FileInfo fileInfo = new FileInfo(i);
                         configName = fileInfo.FullName;
@@ -68,33 +67,28 @@ namespace WpfApp1
             ReadPlistFile(plistPath, out tempWidth, out tempHeight);
             if (!(tempWidth == 0 || tempHeight == 0))
             {
-                string path = tempPng;
-                Util.CheckDir(Path.GetDirectoryName(path));
+                Util.CheckDir(Path.GetDirectoryName(tempPng));
 
                 try
                 {
-                    if (true)
-                    {
-                        // The result is the png's top-left region reaching the furthest frame
-                        // edge. For example, frames ending at 300×200 keep only 300×200.
-                        using System.Drawing.Bitmap newBmp = new System.Drawing.Bitmap(tempWidth, tempHeight);
-                        using System.Drawing.Graphics gp = System.Drawing.Graphics.FromImage(newBmp);
-                        // FromFile keeps the source file locked until disposal, so it must be
-                        // disposed before Save writes to the same path.
-                        using System.Drawing.Image tempImg = System.Drawing.Image.FromFile(tempPng);
-                        gp.DrawImage(tempImg, new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight),
-                            new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight), System.Drawing.GraphicsUnit.Pixel);
-                        tempImg.Dispose();
-                        newBmp.Save(path);
-                        newBmp.Dispose();
-                        gp.Dispose();
-                    }
+                    // The result is the png's top-left region reaching the furthest frame
+                    // edge. For example, frames ending at 300×200 keep only 300×200.
+                    using System.Drawing.Bitmap newBmp = new System.Drawing.Bitmap(tempWidth, tempHeight);
+                    using System.Drawing.Graphics gp = System.Drawing.Graphics.FromImage(newBmp);
+                    // FromFile keeps the source file locked until disposal, so it must be
+                    // disposed before Save writes to the same path.
+                    using System.Drawing.Image tempImg = System.Drawing.Image.FromFile(tempPng);
+                    gp.DrawImage(tempImg, new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight),
+                        new System.Drawing.Rectangle(0, 0, tempWidth, tempHeight), System.Drawing.GraphicsUnit.Pixel);
+                    tempImg.Dispose();
+                    newBmp.Save(tempPng);
+                    newBmp.Dispose();
+                    gp.Dispose();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
-            return;
         }
 
         /// <summary>
@@ -114,7 +108,6 @@ namespace WpfApp1
                 XElement rootElement = xDocument.Root;
                 XElement dictElement = rootElement.Element("dict");
 
-                var maxKeyEle = dictElement.Element("key");
                 var rootDict = dictElement.Element("dict");
                 var elements = rootDict.Elements();
                 int count = 0;
@@ -198,14 +191,10 @@ namespace WpfApp1
                 outWidth = maxWidth;
                 outHeight = maxHeight;
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }
         #endregion
-        static bool IsTrue()
-        {
-            return true;
-        }
     }
 }
