@@ -27,10 +27,10 @@ namespace WpfApp1
 
         public int file_index = 0;
 
-        Dictionary<string, string> cCewToOldDic;
+        Dictionary<string, string> newToOldDic;
         private static readonly CancellationTokenSource cts = new CancellationTokenSource();
 
-        public Dictionary<string, string> run(string input_path, string output_path, string input_config1, int dif_count, out List<string> PathtList)
+        public Dictionary<string, string> run(string input_path, string output_path, string config_path, int dif_count, out List<string> path_list)
         {
             if(!Directory.Exists(output_path))
             {
@@ -38,14 +38,14 @@ namespace WpfApp1
             }
 
 
-            input_config = input_config1;
+            input_config = config_path;
             root = input_path;
             // Any temp workspace from an earlier run is deleted here.
             make_workspace(output_path);
 
             traversal_nodes(input_path);
 
-            cCewToOldDic = new Dictionary<string, string>();
+            newToOldDic = new Dictionary<string, string>();
             // traversal_nodes adds a folder once per png, and Distinct leaves one entry per
             // folder.
             var lstDistPath = Path_List.Distinct();
@@ -54,7 +54,7 @@ namespace WpfApp1
             {
                 int k = 0;
                 // A fresh holder per folder keeps file_list, id and action from carrying over.
-                copyFile i = new copyFile();
+                copyFile holder = new copyFile();
                 DirectoryInfo folder = new DirectoryInfo(path);
                 foreach (FileInfo file in folder.GetFiles("*.*"))
                 {
@@ -62,20 +62,20 @@ namespace WpfApp1
                     {
                         // Each call resets and re-derives action, id and sex from the same folder
                         // path, so all files of a folder share them.
-                        i.InitFileHolder(root, path, input_config, file.FullName, workspace_res, k);
+                        holder.InitFileHolder(root, path, input_config, file.FullName, workspace_res, k);
                            //每个文件路径
                          k++;
                     }
                 }
 
-                // listConfig and cCewToOldDic are shared by all folders and collect across the
+                // listConfig and newToOldDic are shared by all folders and collect across the
                 // whole run.
-                i.transfer(workspace_res, dif_count, listConfig, cCewToOldDic,root);
+                holder.transfer(workspace_res, dif_count, listConfig, newToOldDic,root);
                
             }
-            PathtList = runPack(output_path);
+            path_list = runPack(output_path);
             SaveConfigs(output_path, listConfig);
-            return cCewToOldDic;
+            return newToOldDic;
         }
 
         private void SaveConfigs(string output_path, List<string> outConfigList)
@@ -200,7 +200,7 @@ namespace WpfApp1
 
         public string category = "monster";
 
-        public void GetType(string type)
+        public void SetType(string type)
         {
             category = type;
         }
@@ -318,7 +318,7 @@ namespace WpfApp1
         /* 
          * 打包操作
          */
-        public void transfer(string workspace, int dif_count, List<string> outConfigList, Dictionary<string, string> cCewToOldDic, string inPath)
+        public void transfer(string workspace, int dif_count, List<string> outConfigList, Dictionary<string, string> newToOldDic, string inPath)
         {
             try
             {
@@ -370,8 +370,7 @@ namespace WpfApp1
                     {
                         for (int i1 = 0; i1 < dif_count; i1++)
                         {
-                            string image2f = GetDifFileName(folder_name, i1);
-                            difFolderN.Add(image2f);
+                            difFolderN.Add(GetDifFileName(folder_name, i1));
                         }
                     }
 
@@ -410,12 +409,10 @@ namespace WpfApp1
                         //纯数字命名的图片
                         // fileCount runs over every direction, so the parts share the folder's
                         // total file count.
-                        double type1Count = file_list.Values.Sum(d => d.Count);
-                        double type2Count = file_list.Keys.Count;
+                        double totalCount = file_list.Values.Sum(d => d.Count);
 
-                        double douCount = dif_count;
                         //获取qpng每个要拆分的个数
-                        double qCount = type1Count / douCount;
+                        double qCount = totalCount / dif_count;
                         //获取qpng每个要拆分的个数
                         double qLength = Math.Ceiling(qCount);
 
@@ -494,19 +491,19 @@ namespace WpfApp1
                                 // Splitting the source path by the input root leaves the relative
                                 // part first, which is checked for the sex marker. For example,
                                 // root\5\男\a_0_3.png maps to "0#5#a_0_3.png".
-                                string[] mys = path.Split(new string[]{inPath },StringSplitOptions.RemoveEmptyEntries);
+                                string[] relativeParts = path.Split(new string[]{inPath },StringSplitOptions.RemoveEmptyEntries);
                                 
-                                if (mys[0].Contains("男"))
+                                if (relativeParts[0].Contains("男"))
                                 {
                                     selfkey = "0#" + self_key;
                                 }
-                                else if (mys[0].Contains("女"))
+                                else if (relativeParts[0].Contains("女"))
                                 {
                                     selfkey = "1#" + self_key;
                                 }
                                 // Dictionary.Add throws on a repeated new name. The catch below
                                 // then stops the rest of this folder.
-                                cCewToOldDic.Add(image_name, selfkey + "#" + Path.GetFileName(path));
+                                newToOldDic.Add(image_name, selfkey + "#" + Path.GetFileName(path));
 
                                 // k advances only for copied files, so output frame numbers run 0,
                                 // 1, 2… per direction whatever the source frame numbers were.
@@ -734,8 +731,7 @@ namespace WpfApp1
 
         public string GetDifFileName(string folder, int _dif)
         {
-            string result = string.Format("{0}_{1}", folder, _dif);
-            return result;
+            return string.Format("{0}_{1}", folder, _dif);
         }
 
         /// <summary>

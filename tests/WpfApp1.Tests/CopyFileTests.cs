@@ -60,11 +60,11 @@ namespace WpfApp1.Tests
                 var holder = Hold(files, "男", "attack_3_0007.png");
                 Assert.Equal(0, holder.default_sex);
 
-                holder.GetType("sfx");
+                holder.SetType("sfx");
                 Assert.Equal("sfx_0012_3", holder.generate_folder_name(3));
                 Assert.Equal("sfx_0012_3_0005.png", holder.generate_filename(3, 5));
 
-                holder.GetType("mount_body");
+                holder.SetType("mount_body");
                 Assert.Equal("mount_body_0012_2", holder.generate_folder_name(3));
                 Assert.Equal("mount_body_0012_2_3_0005.png", holder.generate_filename(3, 5));
 
