@@ -70,7 +70,7 @@ namespace WpfApp1
 
         public static List<string> NoTxtList = new List<string>();
 
-        private bool? isChecked2 = null;
+        private bool? isWipeBlack = null;
 
         private string endName = ".png";
 
@@ -84,19 +84,19 @@ namespace WpfApp1
 
 
         /// <summary>
-        /// Returns a status text. Output goes under output_path1 in a folder named after the input
+        /// Returns a status text. Output goes under output_root in a folder named after the input
         /// folder; a dotted name such as "hero.v2" becomes "hero", because the last dot is treated
         /// as an extension.
         /// </summary>
-        public string RunSplit(string input_path, string output_path1, out string output_dir, out string noTxtStr, bool? _isChecked2, string _endName)
+        public string RunSplit(string input_path, string output_root, out string output_dir, out string noTxtStr, bool? _isWipeBlack, string _endName)
         {
 
             //获取路径最后文件夹的文件名
             string input_path_name = Path.GetFileNameWithoutExtension(input_path);
 
-            string output_path = Path.Combine(output_path1, input_path_name);
+            string output_path = Path.Combine(output_root, input_path_name);
             output_dir = output_path;
-            isChecked2 = _isChecked2;
+            isWipeBlack = _isWipeBlack;
 
             noTxtStr = string.Empty;
             // Reset on every run so a second run on the same instance does not carry over entries.
@@ -190,8 +190,6 @@ namespace WpfApp1
         public void safe_copyfile(string file_input_path, string file_output_path)
         {
 
-            System.IO.DirectoryInfo to_folderPath = new DirectoryInfo(file_output_path);
-
             if (!File.Exists(file_input_path))
             {
                 result = "执行失败，导入目录错误";
@@ -199,7 +197,7 @@ namespace WpfApp1
             }
             // Stripping the black background takes priority; BMP conversion happens only when that
             // option is off.
-            if (isChecked2 == true)
+            if (isWipeBlack == true)
             {
                 ImageLibraries.WipeBlackImage(file_input_path, file_output_path);
             }
@@ -233,9 +231,6 @@ namespace WpfApp1
             out int width, out int height, out int offsetX, out int offsetY)
         {
             Bitmap bm = new Bitmap(img);
-
-            int a = img.Height;
-            int b = img.Width;
 
             int top = 480;
             int left = 480;
@@ -276,8 +271,6 @@ namespace WpfApp1
         /// </summary>
         public void CaptureImage(string fromImagePath, int offsetX, int offsetY, int width, int height)
         {
-            string file_name = Path.GetFileName(fromImagePath);
-
             System.Drawing.Image fromImage = System.Drawing.Image.FromFile(fromImagePath);
 
             Bitmap bmp = new Bitmap(width, height);
@@ -533,7 +526,7 @@ namespace WpfApp1
                 }
                 else
                 {
-                    string pack_path = Path.Combine(output_path, (i).ToString());
+                    string pack_path = Path.Combine(output_path, i.ToString());
                     safe_mkdir(pack_path);
 
                     splitActions(actions, input_path, pack_path, offset_support, begin_frame, i.ToString());
@@ -597,18 +590,18 @@ namespace WpfApp1
             var animData = JsonConvert.DeserializeObject<Data>(jsonData);
             if (animData.image_format != null)
             {
-                if (animData.image_format.ToString().Length > 0)
+                if (animData.image_format.Length > 0)
                 {
                     // Only digits are kept, so "{0:D4}" becomes "04" and then the width 4; the
                     // index digit 0 does not change the width.
-                    string f = Regex.Replace(animData.image_format.ToString(), "[^0-9]+", "");
+                    string f = Regex.Replace(animData.image_format, "[^0-9]+", "");
                     if (f.Length == 0)
                     {
                         // With no digits, frame numbers are formatted without padding.
                         return "{0:G}";
                     }
                     int p = int.Parse(f);
-                    return "{0:D" + p.ToString() + "}"; ;
+                    return "{0:D" + p.ToString() + "}";
                 }
                 else
                 {
@@ -670,7 +663,7 @@ namespace WpfApp1
             {
                 // Only an integer string is accepted: "1" means true, any other integer means
                 // false, and anything else throws.
-                if (int.Parse(animData.gender_support.ToString()) == 1)
+                if (int.Parse(animData.gender_support) == 1)
                 {
                     return true;
                 }
@@ -695,7 +688,7 @@ namespace WpfApp1
             if (animData.Special_tag != null)
             {
                 // Same rule as gender_support: "1" means true, and a non-integer throws.
-                if (int.Parse(animData.Special_tag.ToString()) == 1)
+                if (int.Parse(animData.Special_tag) == 1)
                 {
                     return true;
                 }
