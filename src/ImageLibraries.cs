@@ -58,11 +58,11 @@ namespace WpfApp1
                     return wil;
                 }
 
-                Wzl WZL = new Wzl(Path.ChangeExtension(libPath, "wzl"));
-                if (WZL.isLoaded())
+                Wzl wzl = new Wzl(Path.ChangeExtension(libPath, "wzl"));
+                if (wzl.isLoaded())
                 {
-                    libraries.Add(libName, WZL);//缓存
-                    return WZL;
+                    libraries.Add(libName, wzl);//缓存
+                    return wzl;
                 }
             }
             return null;
@@ -128,13 +128,12 @@ namespace WpfApp1
             }
         }
 
-        public static void BmpToPng(string intPath, string outPath, string name)
+        public static void BmpToPng(string inPath, string outPath, string name)
         {
 
-            string iPath = intPath;
             string oPath = outPath + "\\" + name + ".png";
 
-            using (FileStream fs = File.Open(iPath, FileMode.Open))
+            using (FileStream fs = File.Open(inPath, FileMode.Open))
             {
                 var image = System.Drawing.Image.FromStream(fs);
                 Bitmap bitmap = new Bitmap(image);
@@ -145,7 +144,7 @@ namespace WpfApp1
                 }
                 else
                 {
-                    File.Copy(iPath, oPath, true);
+                    File.Copy(inPath, oPath, true);
                 }
                 image.Dispose();
                 image = null;
@@ -168,30 +167,28 @@ namespace WpfApp1
             mybm.Dispose();
         }
 
-        public static void WipeBlackImage(string intPath, string outPath)
+        public static void WipeBlackImage(string inPath, string outPath)
         {
-            string iPath = intPath;
-            string oPath = outPath;
-            string ext = Path.GetExtension(oPath);
+            string ext = Path.GetExtension(outPath);
             // The comparison is case-sensitive, so ".PNG" is also rewritten to ".png". Only the
             // file's own extension changes, and a name without one gains ".png".
             if (ext != ".png")
             {
-                oPath = Path.ChangeExtension(oPath, ".png");
+                outPath = Path.ChangeExtension(outPath, ".png");
             }
-            using (FileStream fs = File.Open(iPath, FileMode.Open))
+            using (FileStream fs = File.Open(inPath, FileMode.Open))
             {
                 var image = System.Drawing.Image.FromStream(fs);
                 Bitmap bitmap = new Bitmap(image);
                 bitmap = GeneralConvert(bitmap, Color.Black);
                 if (bitmap != null)
                 {
-                    bitmap.Save(oPath);
+                    bitmap.Save(outPath);
                     bitmap.Dispose();
                 }
                 else
                 {
-                    File.Copy(iPath, oPath, true);
+                    File.Copy(inPath, outPath, true);
                 }
                 image.Dispose();
                 image = null;
