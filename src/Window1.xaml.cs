@@ -138,9 +138,9 @@ namespace WpfApp1
 
         public string errorPngName;
 
-        private bool? isChecked3;
+        private bool? isCompressPng;
 
-        private bool? isChecked4;
+        private bool? isFillDirections;
 
         /// <summary>
         /// Keys are "folder#frame.png" and values are [x, y] offsets.
@@ -822,8 +822,7 @@ namespace WpfApp1
                 File.Delete(configPath);
             }
 
-            ObservableCollection<SplitActionInfo> items = new ObservableCollection<SplitActionInfo>();
-            items = this.split_action_list.ItemsSource as ObservableCollection<SplitActionInfo>;
+            var items = this.split_action_list.ItemsSource as ObservableCollection<SplitActionInfo>;
             var action_index = 0;
             var actioninfo_list = new List<ActionsInfo>();
             for (; action_index < this.split_action_list.Items.Count; action_index++)
@@ -976,8 +975,8 @@ namespace WpfApp1
                 this.output_path = this.gridBox2.Text;
                 // The checkbox states are copied here on the UI thread, because DoWork and the
                 // compression pass cannot read WPF controls from the worker thread.
-                this.isChecked3 = this.cbMes3.IsChecked;
-                this.isChecked4 = this.cbMes4.IsChecked;
+                this.isCompressPng = this.cbMes3.IsChecked;
+                this.isFillDirections = this.cbMes4.IsChecked;
                 this.LabelProgress.Visibility = Visibility.Visible;
                 this.LabelProgress.Content = "0%";
                 // The bar is created once and reused by later runs.
@@ -1008,9 +1007,9 @@ namespace WpfApp1
                     this.bgWorker.RunWorkerAsync();
                 }
             }
-            catch (Exception E1x)
+            catch (Exception ex)
             {
-                System.Windows.MessageBox.Show("执行失败:" + E1x.Message);
+                System.Windows.MessageBox.Show("执行失败:" + ex.Message);
                 this.label_desc.Content = "";
                 this.btn_command2.Visibility = Visibility.Visible;
             }
@@ -1034,8 +1033,7 @@ namespace WpfApp1
             // SelectedValue is the English type value, not the displayed name. BtnCommandClicked2
             // has already ensured that a type is selected.
             ini.WriteValue("category", "type", this.typecombobox.SelectedValue.ToString());
-            ObservableCollection<ActionListInfo> alist = new ObservableCollection<ActionListInfo>();
-            alist = this.action_list.ItemsSource as ObservableCollection<ActionListInfo>;
+            var alist = this.action_list.ItemsSource as ObservableCollection<ActionListInfo>;
             for (var j = 0; j < this.action_list.Items.Count; j++)
             {
                 if (alist[j].action_name.Trim().Length > 0)
@@ -1044,8 +1042,7 @@ namespace WpfApp1
                 }
             }
 
-            ObservableCollection<FileListInfo> flist = new ObservableCollection<FileListInfo>();
-            flist = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
+            var flist = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
             for (var i = 0; i < this.fileinfo_list.Items.Count; i++)
             {
                 if (flist[i].file_name.Trim().Length > 0)
@@ -1421,23 +1418,22 @@ namespace WpfApp1
             }
 
             // The split count is restored as text. It is empty when config.ini has no [div] count.
-            var q = ini.IniReadValue("div", "count", "");
-            this.TypeQg.Text = q;
+            this.TypeQg.Text = ini.IniReadValue("div", "count", "");
             this.action_list.ItemsSource = this.actionlist_info();
-            ObservableCollection<FileListInfo> list2 = new ObservableCollection<FileListInfo>();
+            ObservableCollection<FileListInfo> fileInfos = new ObservableCollection<FileListInfo>();
             if (Directory.Exists(this.gridBox1.Text))
             {
-                var pathList2 = new List<string>();
+                var sortedPaths = new List<string>();
                 var pathList = Directory.GetDirectories(this.gridBox1.Text);
                 foreach (var item in pathList)
                 {
-                    pathList2.Add(item);
+                    sortedPaths.Add(item);
                 }
 
                 // Numeric order keeps "10" after "9", and the file ids assigned by BtnRecursion
                 // follow this order.
-                pathList2.Sort(Compare);
-                foreach (var item in pathList2)
+                sortedPaths.Sort(Compare);
+                foreach (var item in sortedPaths)
                 {
                     {
                         var filename = System.IO.Path.GetFileName(item);
@@ -1449,14 +1445,14 @@ namespace WpfApp1
                             // Ids come from the [id] section of config.ini, keyed by folder name.
                             // A folder without an entry gets an empty id.
                             var filenum = ini.IniReadValue("id", filename, "");
-                            list2.Add(new FileListInfo(filename, filenum));
+                            fileInfos.Add(new FileListInfo(filename, filenum));
                         }
                     }
                 }
             }
 
-            System.Console.WriteLine(list2);
-            this.fileinfo_list.ItemsSource = list2;
+            System.Console.WriteLine(fileInfos);
+            this.fileinfo_list.ItemsSource = fileInfos;
         }
 
         //进度条
@@ -1478,8 +1474,7 @@ namespace WpfApp1
         {
             Util.setBlank(ref packPath);
             Util.setBlank(ref outStr);
-            var str = string.Format("{0}&&{1}&&{2}&&{3}&&{4}&&{5}", "function", "Packer", cName, packPath, outStr, alpha);
-            return str;
+            return string.Format("{0}&&{1}&&{2}&&{3}&&{4}&&{5}", "function", "Packer", cName, packPath, outStr, alpha);
         }
 
         //打包图集
@@ -1490,7 +1485,7 @@ namespace WpfApp1
             PackAnim pk = new PackAnim();
             this.newToOldDic = pk.RunPackAnim(this.input_path, this.output_path, this.qgCount, out this.Path_list);
             int file_num = 0;
-            if (this.isChecked3 == true)
+            if (this.isCompressPng == true)
             {
                 // In compress mode the progress maximum is three units per packed folder. The
                 // compression pass keeps counting from where packing stopped.
@@ -1552,17 +1547,17 @@ namespace WpfApp1
                                            // to the end before WaitForExit. Waiting first could
                                            // block once the child fills either pipe.
                                            pro.BeginErrorReadLine();
-                                           var strOuput = pro.StandardOutput.ReadToEnd();
-                                           Console.WriteLine("strOuput:" + strOuput);
+                                           var strOutput = pro.StandardOutput.ReadToEnd();
+                                           Console.WriteLine("strOuput:" + strOutput);
                                            pro.WaitForExit();
                                            pro.Close();
                                            // The text after the marker is the split count the
                                            // packer asks for. Example: "...pictureTooBig:4" with
                                            // qgCount 2 keeps max(tjCount,4)=4, which ManageNum
                                            // raises to 8.
-                                           if (strOuput.Contains("pictureTooBig:"))
+                                           if (strOutput.Contains("pictureTooBig:"))
                                            {
-                                               var errM = strOuput.Split(new string[]
+                                               var errM = strOutput.Split(new string[]
                                                {
                                                 "pictureTooBig:"
                                                }, StringSplitOptions.RemoveEmptyEntries);
@@ -1581,9 +1576,9 @@ namespace WpfApp1
                                                    this._isError.Add(fileName);
                                                }
                                            }
-                                           else if (strOuput.Contains("reading image file error"))
+                                           else if (strOutput.Contains("reading image file error"))
                                            {
-                                               var errM = strOuput.Split(new string[]
+                                               var errM = strOutput.Split(new string[]
                                                {
                                                 "reading image file error"
                                                }, StringSplitOptions.RemoveEmptyEntries);
@@ -1599,7 +1594,7 @@ namespace WpfApp1
                                        }
                                    });
             this.etcPath = this.output_path;
-            if (this.isChecked3 == true)
+            if (this.isCompressPng == true)
             {
                 // Compression runs only after every sheet has been packed, because it works on the
                 // PNGs now in the output folder.
@@ -1953,7 +1948,7 @@ namespace WpfApp1
         /// <summary>
         /// Each plist frames dict alternates a key element (the frame name) with a dict element
         /// (that frame's data), so even positions hold names and odd positions hold data. Inside a
-        /// frame dict the same pairing holds, and str3 carries the previous element's text so each
+        /// frame dict the same pairing holds, and lastKey carries the previous element's text so each
         /// value is matched to the key just before it. Returns true only when at least one offset
         /// was rewritten, and ChangePlist saves the file only in that case.
         /// </summary>
@@ -1961,7 +1956,7 @@ namespace WpfApp1
         {
             var i = 0;
             var filename = "";
-            bool str5 = false;
+            bool isChanged = false;
             try
             {
                 foreach (XElement item in de_list.Descendants("dict"))
@@ -1977,8 +1972,8 @@ namespace WpfApp1
                     }
                     else
                     {
-                        string str3 = string.Empty; //name
-                        string str4 = string.Empty; //size
+                        string lastKey = string.Empty;
+                        string sizeStr = string.Empty;
                         var x = 0;
                         var y = 0;
                         foreach (XElement elem1 in item.Elements())
@@ -1987,7 +1982,7 @@ namespace WpfApp1
                             // position from sourceColorRect, then resets that rect to start at
                             // 0,0. Example: "{{3,5},{40,60}}" becomes "{{0,0},{40,60}}" with x=3
                             // and y=5.
-                            if (str3 == "sourceColorRect")
+                            if (lastKey == "sourceColorRect")
                             {
                                 var xx = elem1.Value.Replace("{", "").Replace("}", "").Split(new Char[]
                                 {
@@ -1998,14 +1993,14 @@ namespace WpfApp1
                                 elem1.Value = "{{0,0},{" + string.Format("{0:G},{1:G}", xx[2], xx[3]) + "}}";
                             }
 
-                            str3 = elem1.Value;
+                            lastKey = elem1.Value;
                         }
 
                         // Second pass. It depends on x and y from the first pass, which is why the
                         // two loops can't be merged into one.
                         foreach (XElement elem1 in item.Elements())
                         {
-                            if (str3 == "offset")
+                            if (lastKey == "offset")
                             {
                                 // A frame whose name maps through newToOldDic to a Placements or
                                 // offsets.txt entry gets that entry added. Example: x=3, y=5 with
@@ -2026,13 +2021,13 @@ namespace WpfApp1
                                     elem1.Value = "{" + string.Format("{0},{1}", x, -y) + "}";
                                 }
 
-                                str5 = true;
+                                isChanged = true;
                             }
 
                             // Keeps the packed width and height, the third and fourth numbers of
                             // {{x,y},{w,h}}, for the sourceSize rewrite below. sourceSize is set
                             // only if frame comes earlier in the same dict.
-                            if (str3 == "frame")
+                            if (lastKey == "frame")
                             {
                                 var xStr = elem1.Value.Replace("{", "").Replace("}", "").Split(new Char[]
                {
@@ -2040,28 +2035,28 @@ namespace WpfApp1
                                });
                                 var widthStr = xStr[2];
                                 var heightStr = xStr[3];
-                                str4 = "{" + string.Format("{0:G},{1:G}", widthStr, heightStr) + "}";
+                                sizeStr = "{" + string.Format("{0:G},{1:G}", widthStr, heightStr) + "}";
                             }
 
-                            if (str3 == "sourceSize")
+                            if (lastKey == "sourceSize")
                             {
-                                elem1.Value = str4;
+                                elem1.Value = sizeStr;
                             }
 
-                            str3 = elem1.Value;
+                            lastKey = elem1.Value;
                         }
                     }
 
                     i++;
                 }
 
-                return str5;
+                return isChanged;
             }
             catch (Exception ex)
             {
                 MessageBox.Show("check_plist_offset_err：" + ex.Message);
 
-                return str5;
+                return isChanged;
             }
         }
 
@@ -2100,13 +2095,13 @@ namespace WpfApp1
             if (!File.Exists(offsetPath))
             {
                 this.newUseOffsetDic = new Dictionary<string, List<int>>();
-                var list2 = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
-                if (list2.Count > 0)
+                var fileInfos = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
+                if (fileInfos.Count > 0)
                 {
-                    var posPath = Path.Combine(this.gridBox1.Text, list2[0].file_name, "Placements");
+                    var posPath = Path.Combine(this.gridBox1.Text, fileInfos[0].file_name, "Placements");
                     if (Directory.Exists(posPath))
                     {
-                        foreach (var item in list2)
+                        foreach (var item in fileInfos)
                         {
                             var newPath = Path.Combine(this.gridBox1.Text, item.file_name, "Placements");
                             if (Directory.Exists(newPath))
@@ -2179,11 +2174,9 @@ namespace WpfApp1
             {
                 foreach (var item in this.find_plist_file(outPutPath))
                 {
-                    var filename = Path.GetFileNameWithoutExtension(item);
                     var xml_doc = XDocument.Load(item).Root;
-                    var xml_dict1 = xml_doc.Element("dict");
-                    var xml_key1 = xml_dict1.Element("key");
-                    var descendants = xml_dict1.Element("dict").Elements();
+                    var xml_dict = xml_doc.Element("dict");
+                    var descendants = xml_dict.Element("dict").Elements();
                     if (this.check_plist_offset(descendants))
                     {
                         xml_doc.Save(item);
@@ -2204,7 +2197,7 @@ namespace WpfApp1
         /// </summary>
         private void ChangeMonsterPlist(string outPutPath)
         {
-            if (this.isChecked4 != true)
+            if (this.isFillDirections != true)
             {
                 return;
             }
@@ -2213,8 +2206,8 @@ namespace WpfApp1
             foreach (var item in this.find_plist_file(outPutPath))
             {
                 var xml_doc = XDocument.Load(item).Root;
-                var xml_dict1 = xml_doc.Element("dict");
-                var frameList = xml_dict1.Element("dict");
+                var xml_dict = xml_doc.Element("dict");
+                var frameList = xml_dict.Element("dict");
                 var descendants = frameList.Elements();
                 // The children are copied into a list first, so the loop below doesn't visit the
                 // keys it appends to frameList.
@@ -2521,15 +2514,15 @@ namespace WpfApp1
             this.filelist = new ObservableCollection<FileListInfo>();
             if (Directory.Exists(this.gridBox1.Text))
             {
-                var pathList2 = new List<string>();
+                var sortedPaths = new List<string>();
                 var pathList = Directory.GetDirectories(this.gridBox1.Text);
                 foreach (var item in pathList)
                 {
-                    pathList2.Add(item);
+                    sortedPaths.Add(item);
                 }
 
-                pathList2.Sort(Compare);
-                foreach (var item in pathList2)
+                sortedPaths.Sort(Compare);
+                foreach (var item in sortedPaths)
                 {
                     {
                         var filename = System.IO.Path.GetFileName(item);
@@ -3069,7 +3062,7 @@ namespace WpfApp1
                         //SFX动作1行10出
                         var framenum = 10;
                         var skipnum = 0;
-                        action_info.frame = framenum.ToString(); ;
+                        action_info.frame = framenum.ToString();
                         action_info.skip = skipnum.ToString();
                         action_info.start = list[action_index].ToString();
                         action_info.output = namelist[action_index];
@@ -3112,7 +3105,7 @@ namespace WpfApp1
                         {
                             // Horse and ride types always pad to 6 digits, whatever image_format
                             // holds.
-                            var frame_num = string.Format("{0:D" + 6 + "}", start_id + item.Key + index);
+                            var frame_num = string.Format("{0:D6}", start_id + item.Key + index);
 
                             {
                                 if (this.check_png_name(frame_num))
@@ -3166,7 +3159,7 @@ namespace WpfApp1
                         var skipnum = 0;
                         for (var index = 0; index < 8; index++)
                         {
-                            var frame_num = string.Format("{0:D" + 6 + "}", start_id + item.Key + index);
+                            var frame_num = string.Format("{0:D6}", start_id + item.Key + index);
 
                             {
                                 if (this.check_png_name(frame_num))
@@ -3250,7 +3243,7 @@ namespace WpfApp1
 
                         for (var index = 0; index < dirLoop; index++)
                         {
-                            var frame_num = string.Format("{0:D" + 6 + "}", start_id + item.Key + index);
+                            var frame_num = string.Format("{0:D6}", start_id + item.Key + index);
 
                             {
                                 if (this.check_png_name(frame_num))
@@ -3276,7 +3269,7 @@ namespace WpfApp1
                     // A closing placeholder action ("null", the 占位空图 entry) at start+1920 with 0
                     // frames and 80 skipped.
                     var attackInfo = new ActionsInfo();
-                    attackInfo.frame = 0.ToString(); ;
+                    attackInfo.frame = 0.ToString();
                     attackInfo.skip = 80.ToString();
                     attackInfo.start = (start_id + 1920).ToString();
                     attackInfo.output = "null";
@@ -3342,7 +3335,7 @@ namespace WpfApp1
                 framenum = frame;
                 skipnum = skip;
             }
-            action_info.frame = framenum.ToString(); ;
+            action_info.frame = framenum.ToString();
             action_info.skip = skipnum.ToString();
             action_info.start = startNumStr;
             action_info.output = "sfx";
@@ -3375,8 +3368,7 @@ namespace WpfApp1
             {
                 File.Delete(configPath);
             }
-            ObservableCollection<SplitActionInfo> items = new ObservableCollection<SplitActionInfo>();
-            items = this.split_action_list.ItemsSource as ObservableCollection<SplitActionInfo>; ;
+            var items = this.split_action_list.ItemsSource as ObservableCollection<SplitActionInfo>;
             var action_index = 0;
             var actioninfo_list = new List<ActionsInfo>();
             for (; action_index < this.split_action_list.Items.Count; action_index++)
@@ -3446,23 +3438,23 @@ namespace WpfApp1
         /// </summary>
         private void BtnRecursion(object sender, RoutedEventArgs e)
         {
-            var list2 = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
-            if (list2.Count > 0)
+            var fileInfos = this.fileinfo_list.ItemsSource as ObservableCollection<FileListInfo>;
+            if (fileInfos.Count > 0)
             {
-                var fileId = list2[0].file_id;
+                var fileId = fileInfos[0].file_id;
                 if (string.IsNullOrWhiteSpace(fileId))
                 {
                     var id = System.IO.Path.GetFileNameWithoutExtension(this.gridBox1.Text);
-                    list2[0].file_id = id;
+                    fileInfos[0].file_id = id;
                 }
                 else
                 {
                     if (int.TryParse(fileId, out var fileIdN))
                     {
-                        for (int index = 1; index < list2.Count; index++)
+                        for (int index = 1; index < fileInfos.Count; index++)
                         {
                             fileIdN += 1;
-                            list2[index].file_id = fileIdN.ToString();
+                            fileInfos[index].file_id = fileIdN.ToString();
                         }
                     }
                 }
@@ -3483,7 +3475,7 @@ namespace WpfApp1
                 return;
             }
 
-            var istsk = false;
+            var isReplaceAll = false;
             var filename = this.typecombobox.SelectedValue.ToString();
             filename = filename == "sfx" ? "effect" : filename;
             var toPath = Path.Combine(this.gridBox3.Text, filename);
@@ -3499,13 +3491,13 @@ namespace WpfApp1
             foreach (var item in Directory.GetFiles(fromPath, "*.*", SearchOption.TopDirectoryOnly).Where(s => (s.ToLower().EndsWith(".png") || s.ToLower().EndsWith(".plist"))))
             {
                 var sourceImagePath = Path.Combine(toPath, Path.GetFileName(item));
-                if (!istsk)
+                if (!isReplaceAll)
                 {
                     if (System.IO.File.Exists(sourceImagePath))
                     {
                         if (System.Windows.MessageBox.Show("图片已存在，是否全部替换。", "提示", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
                         {
-                            istsk = true;
+                            isReplaceAll = true;
                         }
                         else
                         {
