@@ -1345,10 +1345,10 @@ namespace WpfApp1
                 }
             }
             SetProcedureState(false);
-            var ooTPath = Path.Combine(outPath, csSelName);
-            if (isCbOpenDir && Directory.Exists(ooTPath))
+            var typeOutPath = Path.Combine(outPath, csSelName);
+            if (isCbOpenDir && Directory.Exists(typeOutPath))
             {
-                Process.Start(ooTPath);
+                Process.Start(typeOutPath);
             }
             // BtnCopyPng may ask before overwriting, so it runs here on the UI thread after the
             // worker has finished.
@@ -1446,7 +1446,6 @@ namespace WpfApp1
                 var rootNode = XDocument.Load(plistPath).Root;
                 //形象的事获取格式为/plist/dict/
                 var dictNode = rootNode.Element("dict");
-                dictNode.Element("key");
                 var dictlist = dictNode.Element("dict").Elements();
                 int keynum = 0;
                 string nowPngPath = string.Empty;
@@ -1505,9 +1504,7 @@ namespace WpfApp1
                                 // before "sourceSize" in each dict, or sourceSize receives an
                                 // empty or stale string.
                                 string[] s = w.Value.Replace("{", "").Replace("}", "").Split(',');
-                                var s1 = s[2];
-                                var s2 = s[3];
-                                frameString = "{" + $"{s1},{s2}" + "}";
+                                frameString = "{" + $"{s[2]},{s[3]}" + "}";
                             }
                             if (prevStr == "sourceSize")
                             {
@@ -1632,7 +1629,7 @@ namespace WpfApp1
                 //特效的规则为  特效_0001_0 (这种只有人物动作0.1.2三个方向) 无性按,拼接
                 if (act == "特效")
                 {
-                    dirName += string.Format("_{0}", dir); ;
+                    dirName += string.Format("_{0}", dir);
                 }
                 else
                 {
@@ -2071,10 +2068,10 @@ namespace WpfApp1
         {
             if (nowPath == null || idList.ItemsSource == null) return;
             //判断特定文件夹内是否有BMP图片
-            var isHave = Directory.GetFiles(nowPath, "*.*", SearchOption.TopDirectoryOnly)
+            var bmpFiles = Directory.GetFiles(nowPath, "*.*", SearchOption.TopDirectoryOnly)
                 .Where(s => s.ToLower().EndsWith(".bmp"));
             // Any bmp in the folder switches the whole folder to bmp for the blank check.
-            endName = (isHave.Count() > 0) ? ".bmp" : ".png";
+            endName = (bmpFiles.Count() > 0) ? ".bmp" : ".png";
             int startIndex = 0;
             var idL = idList.ItemsSource as ObservableCollection<IdPackDir>;
             if (idL.Count > 0)
@@ -2103,16 +2100,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.start.ToString();
                         showInfo.output = q.act;
                         showInfo.dir = "8";
@@ -2132,16 +2129,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.start.ToString();
                         showInfo.output = q.act;
                         if (q.act == "展示") showInfo.dir = "2";
@@ -2157,16 +2154,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < 10; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.Key.ToString();
                         showInfo.output = q.Value;
                         showInfo.dir = "3";
@@ -2194,16 +2191,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < 8; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.Key.ToString();
                         showInfo.output = q.Value;
                         showInfo.dir = "8";
@@ -2221,16 +2218,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < 8; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.Key + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.Key.ToString();
                         showInfo.output = q.Value;
                         showInfo.dir = "8";
@@ -2256,16 +2253,16 @@ namespace WpfApp1
                     foreach (var q in acts)
                     {
                         var showInfo = new ActionsShowInfo();
-                        int a1 = 0;
-                        int a2 = 0;
+                        int framenum = 0;
+                        int skipnum = 0;
                         for (var i = 0; i < q.count; i++)
                         {
                             string fileName = string.Format("{0:D6}", startIndex + q.start + i);
-                            if (check_png_name(nowPath, fileName)) a2++;
-                            else a1++;
+                            if (check_png_name(nowPath, fileName)) skipnum++;
+                            else framenum++;
                         }
-                        showInfo.frame = a1.ToString();
-                        showInfo.skip = a2.ToString();
+                        showInfo.frame = framenum.ToString();
+                        showInfo.skip = skipnum.ToString();
                         showInfo.start = q.start.ToString();
                         showInfo.output = q.act;
                         showInfo.dir = "8";
@@ -2692,7 +2689,7 @@ namespace WpfApp1
                     if (rowIndex == sfxRow && actDa != null)
                     {
                         string start = actDa.Start;
-                        string fream = actDa.Frame;
+                        string frame = actDa.Frame;
                         string skip = actDa.Skip;
                         string dir = actDa.Dir;
                         if (header == "开始图片")
@@ -2701,7 +2698,7 @@ namespace WpfApp1
                         }
                         if (header == "图片数量")
                         {
-                            fream = editElement.Text;
+                            frame = editElement.Text;
                         }
                         if (header == "跳过图片")
                         {
@@ -2711,13 +2708,13 @@ namespace WpfApp1
                         {
                             dir = editElement.Text;
                         }
-                        if (int.TryParse(start, out int start2) && int.TryParse(fream, out int fream2)
-                            && int.TryParse(skip, out int skip2) && int.TryParse(dir, out int dir2))
+                        if (int.TryParse(start, out int startNum) && int.TryParse(frame, out int frameNum)
+                            && int.TryParse(skip, out int skipNum) && int.TryParse(dir, out int dirNum))
                         {
                             // With a single sfx row, the block size includes the start. Example:
                             // start 0, 20 frames, no skip and one direction give 20, or 40 in the
                             // multi setting.
-                            int counter = (start2 + (fream2 + skip2) * dir2);
+                            int counter = (startNum + (frameNum + skipNum) * dirNum);
                             if (counter != 0 && counter != defCount)
                             {
                                 int genValue = gender_support.SelectedIndex == 2 ? 2 : 1;
@@ -2825,13 +2822,13 @@ namespace WpfApp1
                 if (actData != null)
                 {
                     string start = actData.Start;
-                    string fream = actData.Frame;
+                    string frame = actData.Frame;
                     string skip = actData.Skip;
                     string dir = actData.Dir;
-                    if (int.TryParse(start, out int start2) && int.TryParse(fream, out int fream2)
-                        && int.TryParse(skip, out int skip2) && int.TryParse(dir, out int dir2))
+                    if (int.TryParse(start, out int startNum) && int.TryParse(frame, out int frameNum)
+                        && int.TryParse(skip, out int skipNum) && int.TryParse(dir, out int dirNum))
                     {
-                        int counter = (start2 + (fream2 + skip2) * dir2);
+                        int counter = (startNum + (frameNum + skipNum) * dirNum);
                         if (counter != 0)
                         {
                             defCount = counter;
@@ -2902,8 +2899,8 @@ namespace WpfApp1
             var toId = idList.ItemsSource as ObservableCollection<IdPackDir>;
             if (toId.Count > 0)
             {
-                var frist = toId[0].IdStr;
-                if (string.IsNullOrWhiteSpace(frist))
+                var firstId = toId[0].IdStr;
+                if (string.IsNullOrWhiteSpace(firstId))
                 {
                     var hasGet = new List<string>();
                     for (int i = 0; i < toId.Count; i++)
@@ -2928,7 +2925,7 @@ namespace WpfApp1
                         }
                     }
                 }
-                else if (int.TryParse(frist, out int nId))
+                else if (int.TryParse(firstId, out int nId))
                 {
                     for (int i = 1; i < toId.Count; i++)
                     {
@@ -3000,18 +2997,18 @@ namespace WpfApp1
                     {
                         //12,0,men,1001,0
                         if (pItems.Length == 4
-                            && int.TryParse(pItems.Last(), out int value1)
-                            && int.TryParse(pItems[1], out int id1))
+                            && int.TryParse(pItems.Last(), out int value)
+                            && int.TryParse(pItems[1], out int id))
                         {
-                            var keyStr = $"{modelType},{id1},0,0,";
-                            if (dics.TryGetValue(keyStr, out int _gV) && _gV > value1)
-                            { value1 = _gV; }
-                            dics[keyStr] = value1;
+                            var keyStr = $"{modelType},{id},0,0,";
+                            if (dics.TryGetValue(keyStr, out int oldValue) && oldValue > value)
+                            { value = oldValue; }
+                            dics[keyStr] = value;
                             // A value above 7 marks the whole id for deletion. This limit and the
                             // one in the writing loop must stay equal.
-                            if(value1 > 7)
+                            if(value > 7)
                             {
-                                delSfx[id1] = true;
+                                delSfx[id] = true;
                             }
                         }
                     }
@@ -3019,16 +3016,16 @@ namespace WpfApp1
                     {
                         //12,38001,men,001,0
                         if (pItems.Length == 5
-                            && int.TryParse(pItems.Last(), out int value1)
-                            && int.TryParse(pItems[1], out int id1))
+                            && int.TryParse(pItems.Last(), out int value)
+                            && int.TryParse(pItems[1], out int id))
                         {
-                            var keyStr = $"{modelType},{id1},0,{pItems[3]},";
-                            if (dics.TryGetValue(keyStr, out int _gV) && _gV > value1)
-                            { value1 = _gV; }
-                            dics[keyStr] = value1;
-                            if (value1 > 7)
+                            var keyStr = $"{modelType},{id},0,{pItems[3]},";
+                            if (dics.TryGetValue(keyStr, out int oldValue) && oldValue > value)
+                            { value = oldValue; }
+                            dics[keyStr] = value;
+                            if (value > 7)
                             {
-                                delSfx[id1] = true;
+                                delSfx[id] = true;
                             }
                         }
                     }
@@ -3040,15 +3037,15 @@ namespace WpfApp1
             {
                 var pItems = Path.GetFileNameWithoutExtension(pFile).Split(new char[] { '_' });
                 if (pItems.Length > 1
-                   && int.TryParse(pItems[1], out int id1)
-                   && delSfx.TryGetValue(id1, out bool v1))
+                   && int.TryParse(pItems[1], out int id)
+                   && delSfx.TryGetValue(id, out bool _))
                 {
                     File.Delete(pFile);
-                    var obpath = Path.Combine(Path.GetDirectoryName(pFile), (Path.GetFileNameWithoutExtension(pFile) + ".png"));
-                    if (File.Exists(obpath)) File.Delete(obpath);
+                    var pngPath = Path.Combine(Path.GetDirectoryName(pFile), (Path.GetFileNameWithoutExtension(pFile) + ".png"));
+                    if (File.Exists(pngPath)) File.Delete(pngPath);
                 }
             }
-            string HasBigPng = "";
+            string bigPngMessage = "";
             // Returning here skips both the file and the oversized notice, so when the packer did
             // not report pictureTooBig, marked ids are removed with no message.
             if (!needOutAltas || dics.Count == 0)return;
@@ -3061,7 +3058,7 @@ namespace WpfApp1
                 {
                     if(p.Value > 7)
                     {
-                        HasBigPng = HasBigPng + "图片过大, 请缩小图片后重新打包! " + p.Key;
+                        bigPngMessage = bigPngMessage + "图片过大, 请缩小图片后重新打包! " + p.Key;
                         continue;
                     }
                     if (p.Value > 0)
@@ -3079,9 +3076,9 @@ namespace WpfApp1
             {
                 Process.Start(txtPath);
             }
-            if (!string.IsNullOrEmpty(HasBigPng))
+            if (!string.IsNullOrEmpty(bigPngMessage))
             {
-                MessageBox.Show(HasBigPng);
+                MessageBox.Show(bigPngMessage);
             }
         }
 
