@@ -223,12 +223,12 @@ namespace WpfApp1
         public static void deleteTemp(String dir, String ilName)
         {
             String iDir = dir + "\\" + ilName;
-            String m = iDir + "\\tempImage";
+            String tempDir = iDir + "\\tempImage";
             try
             {
                 // The delete is recursive. Any failure is reported in a message box and not
                 // rethrown.
-                if (Directory.Exists(m)) Directory.Delete(m, true);
+                if (Directory.Exists(tempDir)) Directory.Delete(tempDir, true);
             }
             catch(Exception e)
             {
@@ -244,8 +244,8 @@ namespace WpfApp1
             if (!Directory.Exists(dirPath)) Directory.CreateDirectory(dirPath);
             String pathName = dirPath + "\\Placements";
             if (!Directory.Exists(pathName)) Directory.CreateDirectory(pathName);
-            String m = dirPath + "\\tempImage";
-            if (!Directory.Exists(m)) Directory.CreateDirectory(m);
+            String tempDir = dirPath + "\\tempImage";
+            if (!Directory.Exists(tempDir)) Directory.CreateDirectory(tempDir);
                 Texture tex = il.getTex(i);
                 String imgName = Util.formatImageName(i);
                 if (tex == null)
@@ -254,7 +254,7 @@ namespace WpfApp1
                     // the exported indices can have gaps.
                     if (isDelEmpty == true) return;
                     Bitmap bitmap = new Bitmap(1, 1, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                    String tmpPath = m + "\\" + imgName + ".bmp";
+                    String tmpPath = tempDir + "\\" + imgName + ".bmp";
                     bitmap.Save(tmpPath);
                     bitmap.Dispose();
 
@@ -305,7 +305,7 @@ namespace WpfApp1
                     int copyLength = Math.Min(pixels.Length, Math.Abs(bitmapData.Stride) * bitmapData.Height);
                     System.Runtime.InteropServices.Marshal.Copy(pixels, 0, intPtr, copyLength);//拷贝像素数据到位图数据内存区域
                     bitmap.UnlockBits(bitmapData);//解锁位图
-                    String bPath = m + "\\" + imgName + ".bmp";
+                    String bPath = tempDir + "\\" + imgName + ".bmp";
                     bitmap.Save(bPath);
                     bitmap.Dispose();
 
@@ -366,8 +366,8 @@ namespace WpfApp1
                     byte A = p[i + 3];
                     // Only an exact RGB match is cleared. All other pixels keep the alpha they
                     // had, which is 255 when the source format has no alpha.
-                    bool bl = keycolor.R == R && keycolor.G == G && keycolor.B == B;
-                    p[i + 3] = bl ? (byte)0 : p[i + 3];
+                    bool clear = keycolor.R == R && keycolor.G == G && keycolor.B == B;
+                    p[i + 3] = clear ? (byte)0 : p[i + 3];
                 }
             }
             // The edits live only in the byte copy. Unlocking leaves mybm unchanged, and the
@@ -412,15 +412,15 @@ namespace WpfApp1
                     byte G = p[i + 1];
                     byte R = p[i + 2];
                     byte A = p[i + 3];
-                    bool bl = false;
+                    bool clear = false;
                     // A pixel becomes transparent when all three channels are at or below
                     // blackExtent. A value of 0 matches only pure black, a negative value matches
                     // nothing, and 255 or more clears every pixel.
                     if (R <= blackExtent && G <= blackExtent && B <= blackExtent)
                     {
-                        bl = true;
+                        clear = true;
                     }
-                    p[i + 3] = bl ? (byte)0 : p[i + 3];
+                    p[i + 3] = clear ? (byte)0 : p[i + 3];
                 }
             }
             mybm.UnlockBits(data);

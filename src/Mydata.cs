@@ -10,16 +10,15 @@ namespace WpfApp1
         /// </summary>
         public static List<string> pathlist = new List<string>();  //用来存放目录
 
-        readonly string d1; readonly string d2;
+        readonly string path; readonly string src;
         public MyData(string path, string src)
         {
-            d1 = path; 
-            d2 = src;
+            this.path = path; 
+            this.src = src;
         }
 
         public static void GetDirectory(string path, string src)
         {
-            DirectoryInfo d = new DirectoryInfo(path);
             string[] directorys = Directory.GetDirectories(path);
             foreach (string directory in directorys)
             {

@@ -45,7 +45,7 @@ namespace WpfApp1
         private bool isCbOpenDir = true;
         private bool initComboSel;
         private int cbSelIndex;
-        private string csSelName;
+        private string cbSelName;
         private int cbSelGenValue;
         private ObservableCollection<IdPackDir> idlist = new ObservableCollection<IdPackDir>();
         private int alpha = 10;
@@ -1296,7 +1296,7 @@ namespace WpfApp1
             exShowStr = "打包完成, 优化中......";
             bgWorker.ReportProgress(file_num);
             SplitAllPlist(outResPath);
-            var realOutPath = System.IO.Path.Combine(outPath, csSelName);
+            var realOutPath = System.IO.Path.Combine(outPath, cbSelName);
             // Files keep their relative paths under outPath\<type name>, which is the folder
             // SaveAtlasTxt, BtnCopyPng and the completion step also use.
             MoveAllFile(outResPath, realOutPath);
@@ -1345,7 +1345,7 @@ namespace WpfApp1
                 }
             }
             SetProcedureState(false);
-            var typeOutPath = Path.Combine(outPath, csSelName);
+            var typeOutPath = Path.Combine(outPath, cbSelName);
             if (isCbOpenDir && Directory.Exists(typeOutPath))
             {
                 Process.Start(typeOutPath);
@@ -1763,7 +1763,7 @@ namespace WpfApp1
             if (actUseDic == null || gender_support == null) return;
             cbSelIndex = type_combobox.SelectedIndex;
             var selComboBoxItem = type_combobox.SelectedValue as ComboBoxItem;
-            csSelName = selComboBoxItem.Content.ToString();
+            cbSelName = selComboBoxItem.Content.ToString();
             cbSelGenValue = gender_support.SelectedIndex;
             gender_support.IsEnabled = false;
             btnAdd.Visibility = Visibility.Hidden;
@@ -2986,7 +2986,7 @@ namespace WpfApp1
         {
             var dics = new Dictionary<string, int>();
             var delSfx = new Dictionary<int, bool>();
-            var files = Directory.GetFiles(Path.Combine(outPath, csSelName), "*.*", SearchOption.AllDirectories).Where(s => s.ToLower().EndsWith(".plist"));
+            var files = Directory.GetFiles(Path.Combine(outPath, cbSelName), "*.*", SearchOption.AllDirectories).Where(s => s.ToLower().EndsWith(".plist"));
             foreach (var pFile in files)
             {
                 var pItems = Path.GetFileNameWithoutExtension(pFile).Split(new char[] { '_' });
@@ -3105,7 +3105,7 @@ namespace WpfApp1
             forthPath = forthPath == "sfx" ? "effect" : forthPath;
             var cpDir = System.IO.Path.Combine(textBox3.Text, forthPath);
             Util.CheckDir(cpDir);
-            var fPath = System.IO.Path.Combine(outPath, csSelName);
+            var fPath = System.IO.Path.Combine(outPath, cbSelName);
             var files = Directory.GetFiles(fPath, "*.*", SearchOption.TopDirectoryOnly)
                 .Where(s => s.ToLower().EndsWith(".png") || s.ToLower().EndsWith(".plist"));
             foreach (var f in files)

@@ -2212,9 +2212,9 @@ namespace WpfApp1
                 // The children are copied into a list first, so the loop below doesn't visit the
                 // keys it appends to frameList.
                 var de_list = new List<XElement>();
-                foreach (var itemargc in descendants)
+                foreach (var element in descendants)
                 {
-                    de_list.Add(itemargc);
+                    de_list.Add(element);
                 }
 
                 foreach (var item1 in de_list)

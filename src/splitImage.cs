@@ -205,13 +205,13 @@ namespace WpfApp1
             {
                 if (file_input_path.ToLower().EndsWith("bmp"))
                 {
-                    string f = Path.GetFileNameWithoutExtension(file_output_path);
+                    string name = Path.GetFileNameWithoutExtension(file_output_path);
 
-                    string o = Path.GetDirectoryName(file_output_path);
+                    string folder = Path.GetDirectoryName(file_output_path);
 
                     // The converter receives the target folder and the base name without an
                     // extension.
-                    ImageLibraries.BmpToPng(file_input_path, o, f);
+                    ImageLibraries.BmpToPng(file_input_path, folder, name);
                 }
                 else
                 {
@@ -306,9 +306,9 @@ namespace WpfApp1
             FileInfo[] file_list = path_info.GetFiles("*.png");
             System.Console.WriteLine("path ----------------- " + path);
 
-            foreach (FileInfo fileStream in file_list)
+            foreach (FileInfo fileInfo in file_list)
             {
-                using (FileStream imgStream = new FileStream(fileStream.FullName, FileMode.Open))
+                using (FileStream imgStream = new FileStream(fileInfo.FullName, FileMode.Open))
                 {
                     GetPngSize(System.Drawing.Image.FromStream(imgStream), offsetX, offsetY, width, height, out width, out height, out offsetX, out offsetY);
                     imgStream.Close();
@@ -317,9 +317,9 @@ namespace WpfApp1
             System.Console.WriteLine("offsetX, offsetY,width, height = " + offsetX.ToString() + " " + offsetY.ToString() + " " + width.ToString() + " " + height.ToString());
 
 
-            foreach (FileInfo fileStream in file_list)
+            foreach (FileInfo fileInfo in file_list)
             {
-                CaptureImage(fileStream.FullName, offsetX, offsetY, width, height);
+                CaptureImage(fileInfo.FullName, offsetX, offsetY, width, height);
             }
         }
 
@@ -594,14 +594,14 @@ namespace WpfApp1
                 {
                     // Only digits are kept, so "{0:D4}" becomes "04" and then the width 4; the
                     // index digit 0 does not change the width.
-                    string f = Regex.Replace(animData.image_format, "[^0-9]+", "");
-                    if (f.Length == 0)
+                    string digits = Regex.Replace(animData.image_format, "[^0-9]+", "");
+                    if (digits.Length == 0)
                     {
                         // With no digits, frame numbers are formatted without padding.
                         return "{0:G}";
                     }
-                    int p = int.Parse(f);
-                    return "{0:D" + p.ToString() + "}";
+                    int width = int.Parse(digits);
+                    return "{0:D" + width.ToString() + "}";
                 }
                 else
                 {
@@ -630,14 +630,14 @@ namespace WpfApp1
                 {
                     // The value is already an int, so the regex can only drop a minus sign, and -5
                     // becomes 5.
-                    string f = Regex.Replace(animData.start_img.ToString(), "[^0-9]+", "");
-                    if (f.Length == 0)
+                    string digits = Regex.Replace(animData.start_img.ToString(), "[^0-9]+", "");
+                    if (digits.Length == 0)
                     {
                         return 0;
                     }
                     else
                     {
-                        return int.Parse(f);
+                        return int.Parse(digits);
                     }
                 }
                 else
