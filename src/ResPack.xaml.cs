@@ -1831,7 +1831,7 @@ namespace WpfApp1
             // selected type.
             if (actUseDic.TryGetValue(type_combobox.SelectedIndex, out List<string> sEnums))
             {
-                ((split_action_list.Columns[3] as DataGridComboBoxColumn)).ItemsSource = sEnums;
+                (split_action_list.Columns[3] as DataGridComboBoxColumn).ItemsSource = sEnums;
             }
             // initComboSel is set while code changes the selection during loading or config
             // reading, so the table is not replaced by the type's template.
