@@ -3038,7 +3038,7 @@ namespace WpfApp1
                 var pItems = Path.GetFileNameWithoutExtension(pFile).Split(new char[] { '_' });
                 if (pItems.Length > 1
                    && int.TryParse(pItems[1], out int id)
-                   && delSfx.TryGetValue(id, out bool _))
+                   && delSfx.ContainsKey(id))
                 {
                     File.Delete(pFile);
                     var pngPath = Path.Combine(Path.GetDirectoryName(pFile), (Path.GetFileNameWithoutExtension(pFile) + ".png"));

@@ -2316,26 +2316,13 @@ namespace WpfApp1
 
         private string GetactionValuesByName(string output_name)
         {
-            var actionValue = output_name;
-            this.actionsNameList.Find(user =>
-            {
-                // Only a matching entry sets the value, so an unknown or empty name is kept as it
-                // is rather than becoming the last entry's value.
-                actionValue = user.Name.Equals(output_name) ? user.Value : actionValue;
-                return user.Name.Equals(output_name);
-            });
-            return actionValue;
+            // An unknown or empty name is kept as it is rather than becoming the last entry's value.
+            return this.actionsNameList.Find(user => user.Name.Equals(output_name))?.Value ?? output_name;
         }
 
         private string GetactionNameByValues(string output_value)
         {
-            var actionValue = output_value;
-            this.actionsNameList.Find(user =>
-            {
-                actionValue = user.Value.Equals(output_value) ? user.Name : actionValue;
-                return user.Value.Equals(output_value);
-            });
-            return actionValue;
+            return this.actionsNameList.Find(user => user.Value.Equals(output_value))?.Name ?? output_value;
         }
 
         private void item_change(object sender, SelectionChangedEventArgs e)

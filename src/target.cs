@@ -330,6 +330,9 @@ namespace WpfApp1
 
                 //目前打到几个qpng
                 double fileCount = 0;
+                // fileCount runs over every direction, so the parts share the folder's total file
+                // count.
+                double totalCount = file_list.Values.Sum(d => d.Count);
 
                 //file_list 是所有node中的dir的文件路径集合
                 foreach (int i in file_list.Keys)
@@ -407,10 +410,6 @@ namespace WpfApp1
 
                        
                         //纯数字命名的图片
-                        // fileCount runs over every direction, so the parts share the folder's
-                        // total file count.
-                        double totalCount = file_list.Values.Sum(d => d.Count);
-
                         //获取qpng每个要拆分的个数
                         double qCount = totalCount / dif_count;
                         //获取qpng每个要拆分的个数
